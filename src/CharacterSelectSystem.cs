@@ -514,7 +514,7 @@ public class CharacterSelectSystem : GameView
 				// The default holder is populated and then hidden again for locked characters, so
 				// only the unlock panel stays visible.
 				UIScript.HideDefaultHolder ();
-				if (tempData.UnlockType == UnlockType.Honey) {
+				if (tempData.UnlockType == EUnlockType.WithHoney) {
 					UIScript.PopulateUnlockHoneyHolder (currencyStateModel.GetCurrency(Currency.softCurrency).value, tempData.Price);
 					UIScript.ShowHoneyUnlock ();
 					UIScript.BtnHoneyUnlockText.text = tempData.LocalizedPrice;
@@ -739,7 +739,7 @@ public class CharacterSelectSystem : GameView
 			UIScript.PopulateDefaultHolder (tempData.GameName, tempData.GameFlavor);
 			UIScript.ShowDefault ();
 		} 
-		else if (tempData.UnlockType == UnlockType.Honey) 
+		else if (tempData.UnlockType == EUnlockType.WithHoney) 
 		{
 			Debug.Log (">>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>> YOU HAVE " + currencyStateModel.GetCurrency(Currency.softCurrency).value);
 			UIScript.PopulateUnlockHoneyHolder (currencyStateModel.GetCurrency(Currency.softCurrency).value, tempData.Price);

@@ -162,7 +162,7 @@ public class DeathManager : GameView
             GameManager.userInterface.SmallBearIcon.sprite = nextCharacter.Icon;
             GameManager.userInterface.NextCharBannerPointsNumber.text = pointsLeft.ToString();
             // Both branches show the same label.
-            if (nextCharacter.UnlockType == UnlockType.Hearts)
+            if (nextCharacter.UnlockType == EUnlockType.WithHoney)
             {
                 GameManager.userInterface.NextCharBannerText.text = "honey";
             }

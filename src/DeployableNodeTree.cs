@@ -2,6 +2,11 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+public enum AttachmentNodeEnum
+{
+    NONE
+}
+
 [Serializable]
 public class AttachmentNode
 {

@@ -1,6 +1,12 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+public enum CurrencyType
+{
+    CURRENCY_SOFT,
+    CURRENCY_HARD
+}
+
 /// <summary>
 /// Global pool keyed by resource path, holding inactive instances per key, plus separate free lists
 /// for soft and hard currency objects.

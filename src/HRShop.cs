@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using TabTale;
 using strange.extensions.context.impl;
 
+public delegate void HRShopDelegate(string itemID);
+
 
 /// <summary>
 /// Persistent shop that starts store purchases and routes billing results to per-item handlers and

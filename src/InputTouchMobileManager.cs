@@ -1,5 +1,19 @@
 using UnityEngine;
 
+public enum InputPhaseEnum
+{
+    Start,
+    Active,
+    End
+}
+
+public enum InputTypeEnum
+{
+    Unknown,
+    Tap,
+    Swipe
+}
+
 
 /// <summary>
 /// Reads mouse button 0, which Unity also drives from the first touch on mobile. This gives one

@@ -1,6 +1,98 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
 
+public enum ObstacleType
+{
+    OBSTACLE_EMPTY,
+    OBSTACLE_CRATEBOX,
+    OBSTACLE_BARREL,
+    OBSTACLE_HURDLE,
+    OBSTACLE_ROCK,
+    OBSTACLE_ROCKS,
+    OBSTACLE_WOODEN_BILLBOARD,
+    OBSTACLE_PIG_01,
+    OBSTACLE_PIG_02,
+    OBSTACLE_PIG_03,
+    OBSTACLE_MAYPOLE,
+    OBSTACLE_MUSHROOM,
+    OBSTACLE_STAND_BLUE,
+    OBSTACLE_STAND_PINK,
+    OBSTACLE_STAND_RED,
+    OBSTACLE_LADDER,
+    OBSTACLE_BULL,
+    OBSTACLE_TRUNK,
+    OBSTACLE_GOPHER,
+    OBSTACLE_WOODEN_BILLBOARD_SOLID,
+    OBSTACLE_WATERMILL,
+    OBSTACLE_BEEHIVE,
+    OBSTACLE_TREE_STUMP,
+    OBSTACLE_GRANNY,
+    OBSTACLE_LOG_RAMP_01,
+    OBSTACLE_LOG_RAMP_02,
+    OBSTACLE_LOG_RAMP_03,
+    OBSTACLE_LOG_RAMP_04,
+    OBSTACLE_OLD_VILLAGER,
+    OBSTACLE_MUSHROOM_UNDERGROUND,
+    OBSTACLE_FALING_TREE,
+    OBSTACLE_BULL_02,
+    OBSTACLE_EMPTY_TRIGGERABLE,
+    OBSTACLE_TRUNK_ROLL,
+    OBSTACLE_TRUNK_WIDE,
+
+    // Ramp pieces: the stand and trunk ramp names of the obstacles above.
+    STAND_BLUE = OBSTACLE_STAND_BLUE,
+    STAND_PINK = OBSTACLE_STAND_PINK,
+    STAND_RED = OBSTACLE_STAND_RED,
+    RAMP_TRUNK_1 = OBSTACLE_LOG_RAMP_01,
+    RAMP_TRUNK_2 = OBSTACLE_LOG_RAMP_02,
+    RAMP_TRUNK_3 = OBSTACLE_LOG_RAMP_03,
+    RAMP_TRUNK_4 = OBSTACLE_LOG_RAMP_04
+}
+
+public enum CollisionProperties
+{
+    HARD,
+    SOFT,
+    BOUNCE,
+    FULL_HARD
+}
+
+/// <summary>
+/// The value is the player animator's DeathIndex.
+/// </summary>
+public enum DeathAnimationType
+{
+    DEATH_HARD = 0,
+    DEATH_HEAD = 1,
+    DEATH_SCREEN = 2,
+    DEATH_CAUGHT = 3
+}
+
+public enum BounceType
+{
+    BOUNCE_SHORT,
+    BOUNCE_PIG,
+    BOUNCE_REGULAR,
+    BOUNCE_MUSHROOM,
+    BOUNCE_JACK_IN_THE_BOX,
+    BOUNCE_WATERMILL
+}
+
+public enum BounceAnimationType
+{
+    BAT_NONE,
+    BAT_SCALE,
+    BAT_ANIMATOR
+}
+
+public enum RushThroughResolution
+{
+    RUSH_DESTROY,
+    RUSH_THROW,
+    RUSH_ANIMATE,
+    RUSH_BOUNCE
+}
+
 /// <summary>
 /// Effects for one kind of interaction; an empty string skips that effect.
 /// </summary>

@@ -3,6 +3,57 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
+/// <summary>
+/// Player input commands. Declaration order is priority: when several arrive in one frame the
+/// command stack is sorted and the lowest value runs.
+/// </summary>
+public enum PlayerCommand
+{
+    RUN_START,
+    RUN_STOP,
+    JUMP,
+    ROLL,
+    LEFT,
+    RIGHT,
+    RUSH_START,
+    RUSH_END,
+    FLY_START,
+    FLY_END,
+    KILL,
+    REVIVE
+}
+
+/// <summary>
+/// Animator triggers queued during a frame; the lowest value plays. Stagger wins over a step at
+/// the lane edge, and roll and fly-to-land win over the landing queued with them.
+/// </summary>
+public enum PlayerAnimationTriggers
+{
+    ANIM_INTRO_IDLE,
+    ANIM_INTRO_ACTION,
+    ANIM_IDLE,
+    ANIM_DEATH,
+    ANIM_STAGGER,
+    ANIM_FLY,
+    ANIM_FLY_TO_LAND,
+    ANIM_ROLL,
+    ANIM_JUMP,
+    ANIM_LAND,
+    ANIM_STEP,
+    ANIM_RUN
+}
+
+public enum WaypointDirectionState
+{
+    NONE,
+    COMMON_TO_COMMON,
+    COMMON_TO_RAMP,
+    RAMP_TO_COMMON,
+    RAMP_TO_RAMP,
+    ANY_TO_BRIDGE,
+    BRIDGE_TO_ANY
+}
+
 public class PlayerController : MonoBehaviour
 {
     public const float Epsilon = 0.001f;

@@ -9,8 +9,8 @@ public class PowerUpChickens : BasePickup
 	{
         base.OnPickup();
         GameManager.gaevents.ChickenPowerUpIncrease();
-        // Tests the FLYING bit so a second pickup in flight does not restart it.
-        if ((PlayerController.state & PlayerCommand.FLYING) != PlayerCommand.FLYING)
+        // Tests the FLY bit so a second pickup in flight does not restart it.
+        if ((PlayerController.state & PlayerStates.FLY) != PlayerStates.FLY)
         {
             PlayerController.Command(PlayerCommand.FLY_START);
         }

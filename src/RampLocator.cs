@@ -2,6 +2,15 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
+/// Waypoint directions a ramp links with; the values are WPDirection's moveConn indices.
+/// </summary>
+public enum MoveDirection
+{
+    MOVE_FORWARD = WPDirection.FORWARD,
+    MOVE_BACKWARD = WPDirection.BACKWARD
+}
+
+/// <summary>
 /// Locator that builds a run of ramp pieces, an optional ladder in front, one trigger collider and
 /// a waypoint path over the top.
 /// </summary>

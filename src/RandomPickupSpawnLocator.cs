@@ -1,6 +1,14 @@
 using TabTale;
 using UnityEngine;
 
+public enum PickupType
+{
+    PICKUP_MAGNET,
+    PICKUP_DOUBLE_CURRENCY,
+    PICKUP_FLY,
+    PICKUP_SUPER_JUMP
+}
+
 /// <summary>
 /// Spawns a random powerup pickup; in play mode it spawns only while the powerup cooldown allows
 /// it.

@@ -2,6 +2,49 @@ using System;
 using TabTale;
 using UnityEngine;
 
+public enum SceneryType
+{
+    SCENERY_BARREL,
+    SCENERY_BIG_MUSHROOM,
+    SCENERY_CANDY_STAND,
+    SCENERY_CARRIGE,
+    SCENERY_CHURCH,
+    SCENERY_CRATEBOX,
+    SCENERY_FENCE,
+    SCENERY_HAY_PILE,
+    SCENERY_HILL,
+    SCENERY_HOUSE2,
+    SCENERY_HOUSE3,
+    SCENERY_LADDER,
+    SCENERY_LANTERN,
+    SCENERY_MUD_3_PIGS,
+    SCENERY_ROCK,
+    SCENERY_ROCKS,
+    SCENERY_STAND_BEE,
+    SCENERY_STAND_BLUE,
+    SCENERY_STAND_PINK,
+    SCENERY_STAND_RAGS,
+    SCENERY_STAND_RED,
+    SCENERY_TENT,
+    SCENERY_TOY_CANDY_CANE,
+    SCENERY_TOY_DICE,
+    SCENERY_TOY_HORSE1,
+    SCENERY_TOY_HORSE2,
+    SCENERY_TREE1,
+    SCENERY_TREE2,
+    SCENERY_TRUNK,
+    SCENARY_MUD_1_PIG,
+    SCENARY_MUD_2_PIGS,
+    SCENERY_TREE_STUMP,
+    SCENERY_BUSH,
+    SCENERY_BIG_BUSH,
+    SCENERY_FLOWER_1,
+    SCENERY_FLOWER_2,
+    SCENERY_FLOWER_3,
+    SCENERY_GRASS,
+    SCENERY_TREE3
+}
+
 /// <summary>
 /// Spawns decorative scenery from the pool; it keeps no locator back-reference, unlike the obstacle
 /// and pickup locators.

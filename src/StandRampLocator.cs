@@ -2,6 +2,14 @@ using UnityEngine;
 using System.Collections.Generic;
 using TabTale;
 
+public enum StandType
+{
+    STAND_BLUE,
+    STAND_PINK,
+    STAND_RED,
+    STAND_RANDOM
+}
+
 /// <summary>
 /// Maps a stand ramp type to the obstacles it may spawn; random offers all three colours.
 /// </summary>

@@ -5,6 +5,20 @@ using System.Xml.Serialization;
 
 using UnityEngine;
 
+/// <summary>
+/// Tile meshes of a segment. The sign is the zone (forest positive, village negative) and 3 or -3
+/// stands for a random mesh of that zone.
+/// </summary>
+public enum TrackSegmentMesh
+{
+    VILLAGE_RANDOM = -3,
+    VILLAGE_02 = -2,
+    VILLAGE_01 = -1,
+    FOREST_01 = 1,
+    FOREST_02 = 2,
+    FOREST_RANDOM = 3
+}
+
 public class TrackSegment : PoolableAdapter
 {
     public delegate void ResetDelegate();

@@ -1,5 +1,14 @@
 using System.Collections.Generic;
 
+public enum TrunkType
+{
+    TRUNK_LOG_1,
+    TRUNK_LOG_2,
+    TRUNK_LOG_3,
+    TRUNK_LOG_4,
+    TRUNK_RANDOM
+}
+
 /// <summary>
 /// Maps a trunk ramp type to the obstacle types it may use. TRUNK_RANDOM allows all four, and any
 /// other value falls back to RAMP_TRUNK_1, so the list is never empty.

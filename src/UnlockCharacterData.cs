@@ -4,6 +4,18 @@ using UnityEngine.UI;
 using TabTale;
 using strange.extensions.signal.impl;
 
+public enum EUnlockType
+{
+    WithScore,
+    WithHoney
+}
+
+public enum ECharacterType
+{
+    Normal,
+    Mystery
+}
+
 /// <summary>
 /// Per-character entry edited in the inspector; name, flavor, price, unlock type and owned state
 /// are overwritten from the item config at registration.

@@ -1,6 +1,23 @@
 using System;
 using UnityEngine;
 
+/// <summary>
+/// Lane of a waypoint; the value times 0.45 is the lane's x.
+/// </summary>
+public enum TrackLane
+{
+    LANE_LEFT = -1,
+    LANE_MIDDLE = 0,
+    LANE_RIGHT = 1
+}
+
+public enum TransitionType
+{
+    COMMON,
+    RAMP,
+    BRIDGE
+}
+
 
 /// <summary>
 /// Indices into WayPoint.moveConn: forward directions are 0 to 2, sideways 3 and 4, backward 5 to

@@ -1,0 +1,4 @@
+public interface IHRPoolable
+{
+    void ResetAdapter();
+}

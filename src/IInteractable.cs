@@ -1,0 +1,4 @@
+public interface IInteractable
+{
+    void Interact(InteractionEffectsSet set);
+}
