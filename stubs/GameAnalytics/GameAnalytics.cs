@@ -101,7 +101,11 @@ namespace GameAnalyticsSDK
     }
 }
 
-// Imported by the game's GameAnalyticsProvider; it must declare no GameAnalytics type.
+// Imported by the game's GameAnalyticsProvider; it must declare no GameAnalytics type. The internal
+// marker class makes the namespace exist for another assembly.
 namespace GameAnalyticsSDK.Net
 {
+    internal static class NamespaceMarker
+    {
+    }
 }

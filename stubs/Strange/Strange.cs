@@ -73,19 +73,32 @@ namespace strange.extensions.signal.impl
     }
 }
 
-// Imported by the game's files; no type of theirs is used.
+// Imported by the game's files; no type of theirs is used. A namespace exists for another assembly
+// only if it holds a type, hence the internal marker class in each.
 namespace strange.extensions.mediation.impl
 {
+    internal static class NamespaceMarker
+    {
+    }
 }
 
 namespace strange.extensions.context.api
 {
+    internal static class NamespaceMarker
+    {
+    }
 }
 
 namespace strange.extensions.context.impl
 {
+    internal static class NamespaceMarker
+    {
+    }
 }
 
 namespace strange.extensions.command.api
 {
+    internal static class NamespaceMarker
+    {
+    }
 }
