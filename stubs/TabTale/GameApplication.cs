@@ -37,6 +37,10 @@ namespace TabTale
             get { return Path.Combine(Application.persistentDataPath, SaveFileName); }
         }
 
+        /// <summary>
+        /// The container of this run: Context.Get&lt;T&gt;() gives the one instance of a model,
+        /// signal or service.
+        /// </summary>
         public GameContext Context { get; private set; }
 
         public ILocationManager LocationManager { get; private set; }

@@ -24,18 +24,6 @@ namespace TabTale
             Bind(typeof(SaveFile), save);
         }
 
-        /// <summary>
-        /// The context of the running framework, or null before GameApplication has started.
-        /// </summary>
-        public static GameContext Current
-        {
-            get
-            {
-                GameApplication app = GameApplication.Instance;
-                return app != null ? app.Context : null;
-            }
-        }
-
         internal void Bind(Type type, object instance)
         {
             instances[type] = instance;
