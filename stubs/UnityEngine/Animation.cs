@@ -24,10 +24,7 @@ namespace UnityEngine
 
         public float speed { get { return playbackSpeed; } set { playbackSpeed = value; } }
 
-        public void Play(string stateName)
-        {
-            currentStateName = stateName;
-        }
+        public void Play(string stateName) => currentStateName = stateName;
 
         public void SetTrigger(string name)
         {
@@ -35,10 +32,7 @@ namespace UnityEngine
             currentStateName = name;
         }
 
-        public void SetBool(string name, bool value)
-        {
-            bools[name] = value;
-        }
+        public void SetBool(string name, bool value) => bools[name] = value;
 
         public bool GetBool(string name)
         {
@@ -46,10 +40,7 @@ namespace UnityEngine
             return bools.TryGetValue(name, out value) && value;
         }
 
-        public void SetFloat(string name, float value)
-        {
-            floats[name] = value;
-        }
+        public void SetFloat(string name, float value) => floats[name] = value;
 
         public float GetFloat(string name)
         {
@@ -59,9 +50,7 @@ namespace UnityEngine
     }
 
     /// <summary>The legacy animation component; the scripts only look for it.</summary>
-    public class Animation : Behaviour
-    {
-    }
+    public class Animation : Behaviour { }
 
     public struct Keyframe
     {
@@ -70,9 +59,7 @@ namespace UnityEngine
         private float m_InTangent;
         private float m_OutTangent;
 
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f)
-        {
-        }
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
 
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
@@ -94,14 +81,9 @@ namespace UnityEngine
         [SerializeField]
         private Keyframe[] m_Keys;
 
-        public AnimationCurve() : this(new Keyframe[0])
-        {
-        }
+        public AnimationCurve() : this(new Keyframe[0]) { }
 
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys;
-        }
+        public AnimationCurve(params Keyframe[] keys) => this.keys = keys;
 
         /// <summary>A copy of the keys, sorted by time.</summary>
         public Keyframe[] keys
@@ -171,10 +153,7 @@ namespace UnityEngine
         public float duration { get { return m_Duration; } set { m_Duration = value; } }
         public bool loop { get { return m_Loop; } set { m_Loop = value; } }
 
-        public bool isPlaying
-        {
-            get { return playing && (m_Loop || Engine.time - startedAt < m_Duration); }
-        }
+        public bool isPlaying => playing && (m_Loop || Engine.time - startedAt < m_Duration);
 
         public void Play()
         {
@@ -182,13 +161,8 @@ namespace UnityEngine
             startedAt = Engine.time;
         }
 
-        public void Stop()
-        {
-            playing = false;
-        }
+        public void Stop() => playing = false;
 
-        public void Clear()
-        {
-        }
+        public void Clear() { }
     }
 }

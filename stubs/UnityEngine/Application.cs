@@ -11,27 +11,15 @@ namespace UnityEngine
     public static class Time
     {
         /// <summary>Frame step scaled by timeScale (0 while the game is paused with timeScale 0).</summary>
-        public static float deltaTime
-        {
-            get { return Engine.deltaTime; }
-        }
+        public static float deltaTime => Engine.deltaTime;
 
-        public static float unscaledDeltaTime
-        {
-            get { return Engine.unscaledDeltaTime; }
-        }
+        public static float unscaledDeltaTime => Engine.unscaledDeltaTime;
 
         /// <summary>Scaled game time since the start.</summary>
-        public static float time
-        {
-            get { return (float)Engine.time; }
-        }
+        public static float time => (float)Engine.time;
 
         /// <summary>Unscaled time of all frames run so far.</summary>
-        public static float realtimeSinceStartup
-        {
-            get { return (float)Engine.unscaledTime; }
-        }
+        public static float realtimeSinceStartup => (float)Engine.unscaledTime;
 
         public static float timeScale
         {
@@ -45,20 +33,11 @@ namespace UnityEngine
         internal static string persistentFolder;
 
         /// <summary>False only while a prefab builder runs (edit mode).</summary>
-        public static bool isPlaying
-        {
-            get { return !Engine.InEditMode; }
-        }
+        public static bool isPlaying => !Engine.InEditMode;
 
-        public static int loadedLevel
-        {
-            get { return Engine.loadedLevel; }
-        }
+        public static int loadedLevel => Engine.loadedLevel;
 
-        public static string loadedLevelName
-        {
-            get { return Engine.loadedLevelName; }
-        }
+        public static string loadedLevelName => Engine.loadedLevelName;
 
         /// <summary>A folder that exists; the host may choose it, otherwise one under the temp folder.</summary>
         public static string persistentDataPath
@@ -72,25 +51,13 @@ namespace UnityEngine
         }
 
         /// <summary>Loads the scene at the end of the current frame (at once when called between frames).</summary>
-        public static void LoadLevel(string name)
-        {
-            Engine.RequestLoad(name, -1);
-        }
+        public static void LoadLevel(string name) => Engine.RequestLoad(name, -1);
 
-        public static void LoadLevel(int index)
-        {
-            Engine.RequestLoad(null, index);
-        }
+        public static void LoadLevel(int index) => Engine.RequestLoad(null, index);
 
-        public static AsyncOperation LoadLevelAsync(string levelName)
-        {
-            return Engine.RequestLoad(levelName, -1);
-        }
+        public static AsyncOperation LoadLevelAsync(string levelName) => Engine.RequestLoad(levelName, -1);
 
-        public static void OpenURL(string url)
-        {
-            Debug.Write("Application.OpenURL: " + url);
-        }
+        public static void OpenURL(string url) => Debug.Write("Application.OpenURL: " + url);
 
         public static void Quit()
         {
@@ -104,15 +71,9 @@ namespace UnityEngine
         internal static int screenWidth = 1080;
         internal static int screenHeight = 1920;
 
-        public static int width
-        {
-            get { return screenWidth; }
-        }
+        public static int width => screenWidth;
 
-        public static int height
-        {
-            get { return screenHeight; }
-        }
+        public static int height => screenHeight;
 
         internal static void Reset()
         {
@@ -124,10 +85,7 @@ namespace UnityEngine
     public static class Resources
     {
         /// <summary>The prefab registered at the path, or null when nothing is registered there.</summary>
-        public static Object Load(string path)
-        {
-            return Engine.LoadPrefab(path);
-        }
+        public static Object Load(string path) => Engine.LoadPrefab(path);
 
         /// <summary>The prefab itself for T = GameObject, otherwise its root's component T.</summary>
         public static T Load<T>(string path) where T : Object
@@ -167,30 +125,15 @@ namespace UnityEngine
     /// <summary>Writes to EngineHost.Log, as Unity's console would show it.</summary>
     public static class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
+        public static bool isDebugBuild => true;
 
-        public static void Log(object message)
-        {
-            Write(Text(message));
-        }
+        public static void Log(object message) => Write(Text(message));
 
-        public static void LogWarning(object message)
-        {
-            Write("Warning: " + Text(message));
-        }
+        public static void LogWarning(object message) => Write("Warning: " + Text(message));
 
-        public static void LogError(object message)
-        {
-            Write("Error: " + Text(message));
-        }
+        public static void LogError(object message) => Write("Error: " + Text(message));
 
-        public static void LogException(Exception exception)
-        {
-            Write(exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
-        }
+        public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
 
         internal static void Write(string line)
         {
@@ -201,19 +144,13 @@ namespace UnityEngine
             }
         }
 
-        private static string Text(object message)
-        {
-            return message == null ? "Null" : message.ToString();
-        }
+        private static string Text(object message) => message == null ? "Null" : message.ToString();
     }
 
     public static class Caching
     {
         /// <summary>There is no download cache here, so cleaning it always succeeds.</summary>
-        public static bool CleanCache()
-        {
-            return true;
-        }
+        public static bool CleanCache() => true;
     }
 
     /// <summary>Editor drawing; nothing is drawn here.</summary>
@@ -221,20 +158,12 @@ namespace UnityEngine
     {
         public static Color color { get; set; }
 
-        public static void DrawLine(Vector3 from, Vector3 to)
-        {
-        }
+        public static void DrawLine(Vector3 from, Vector3 to) { }
 
-        public static void DrawSphere(Vector3 center, float radius)
-        {
-        }
+        public static void DrawSphere(Vector3 center, float radius) { }
 
-        public static void DrawWireSphere(Vector3 center, float radius)
-        {
-        }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
 
-        public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

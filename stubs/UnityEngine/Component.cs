@@ -9,15 +9,9 @@ namespace UnityEngine
     {
         internal GameObject owner;
 
-        public GameObject gameObject
-        {
-            get { return owner; }
-        }
+        public GameObject gameObject => owner;
 
-        public Transform transform
-        {
-            get { return owner.transform; }
-        }
+        public Transform transform => owner.transform;
 
         public override string name
         {
@@ -31,60 +25,29 @@ namespace UnityEngine
             set { owner.tag = value; }
         }
 
-        public Collider collider
-        {
-            get { return owner.GetComponent<Collider>(); }
-        }
+        public Collider collider => owner.GetComponent<Collider>();
 
-        public Rigidbody rigidbody
-        {
-            get { return owner.GetComponent<Rigidbody>(); }
-        }
+        public Rigidbody rigidbody => owner.GetComponent<Rigidbody>();
 
-        public Animation animation
-        {
-            get { return owner.GetComponent<Animation>(); }
-        }
+        public Animation animation => owner.GetComponent<Animation>();
 
-        public bool CompareTag(string tag)
-        {
-            return owner.CompareTag(tag);
-        }
+        public bool CompareTag(string tag) => owner.CompareTag(tag);
 
-        public T GetComponent<T>()
-        {
-            return owner.GetComponent<T>();
-        }
+        public T GetComponent<T>() => owner.GetComponent<T>();
 
-        public T GetComponentInChildren<T>()
-        {
-            return owner.GetComponentInChildren<T>();
-        }
+        public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return owner.GetComponentsInChildren<T>(false);
-        }
+        public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>(false);
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
-        {
-            return owner.GetComponentsInChildren<T>(includeInactive);
-        }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
 
-        public T GetComponentInParent<T>()
-        {
-            return owner.GetComponentInParent<T>();
-        }
+        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
 
         /// <summary>Called when the component joins the running scene (colliders and cameras list themselves).</summary>
-        internal virtual void OnSceneRegister()
-        {
-        }
+        internal virtual void OnSceneRegister() { }
 
         /// <summary>Called when the component leaves the running scene.</summary>
-        internal virtual void OnSceneUnregister()
-        {
-        }
+        internal virtual void OnSceneUnregister() { }
     }
 
     public class Behaviour : Component
@@ -119,26 +82,14 @@ namespace UnityEngine
         internal bool enabledSent;
         internal MessageTable messages;
 
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
+        public static void print(object message) => Debug.Log(message);
 
         /// <summary>Calls the method of that name (any visibility, inherited too) after time seconds of game time.</summary>
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time);
-        }
+        public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
 
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
+        public void CancelInvoke() => Engine.CancelInvokes(this, null);
 
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvokes(this, methodName);
-        }
+        public void CancelInvoke(string methodName) => Engine.CancelInvokes(this, methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -148,7 +99,7 @@ namespace UnityEngine
             }
             if (!Engine.IsLive(owner) || !owner.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             return Coroutines.Start(this, routine);
@@ -162,9 +113,6 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines()
-        {
-            Coroutines.StopAll(this);
-        }
+        public void StopAllCoroutines() => Coroutines.StopAll(this);
     }
 }

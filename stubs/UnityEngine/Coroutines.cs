@@ -7,33 +7,23 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
+    public class YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
 
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
+        public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     /// <summary>Returned by Application.LoadLevelAsync; done once the scene has loaded.</summary>
     public sealed class AsyncOperation : YieldInstruction
     {
         internal bool done;
 
-        public bool isDone
-        {
-            get { return done; }
-        }
+        public bool isDone => done;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -62,10 +52,7 @@ namespace UnityEngine
             stack.Push(routine);
         }
 
-        internal void Stop()
-        {
-            done = true;
-        }
+        internal void Stop() => done = true;
     }
 
     internal static class Coroutines
@@ -92,10 +79,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void Reset()
-        {
-            running = new List<Coroutine>();
-        }
+        internal static void Reset() => running = new List<Coroutine>();
 
         /// <summary>Resumes the coroutines whose wait is over: after Update, or at the end of the frame.</summary>
         internal static void Resume(bool endOfFrame)

@@ -144,15 +144,9 @@ namespace UnityEngine
         private static readonly Dictionary<string, GameObject> prefabCache = new Dictionary<string, GameObject>();
         private static readonly HashSet<string> prefabsBuilding = new HashSet<string>();
 
-        internal static bool InEditMode
-        {
-            get { return editDepth > 0; }
-        }
+        internal static bool InEditMode => editDepth > 0;
 
-        internal static bool IsLive(GameObject go)
-        {
-            return !ReferenceEquals(go, null) && !go.destroyed && !go.isAsset;
-        }
+        internal static bool IsLive(GameObject go) => !ReferenceEquals(go, null) && !go.destroyed && !go.isAsset;
 
         // ---------------------------------------------------------------- objects and components
 
@@ -623,10 +617,7 @@ namespace UnityEngine
             invokes.Add(new InvokeRequest { owner = mb, method = methodName, due = time + delay });
         }
 
-        internal static void CancelInvokes(MonoBehaviour mb, string methodName)
-        {
-            invokes.RemoveAll(r => ReferenceEquals(r.owner, mb) && (methodName == null || r.method == methodName));
-        }
+        internal static void CancelInvokes(MonoBehaviour mb, string methodName) => invokes.RemoveAll(r => ReferenceEquals(r.owner, mb) && (methodName == null || r.method == methodName));
 
         private static void FireInvokes()
         {
@@ -794,10 +785,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- prefabs
 
-        internal static string NormalizePath(string path)
-        {
-            return (path ?? "").Replace('\\', '/').Trim('/');
-        }
+        internal static string NormalizePath(string path) => (path ?? "").Replace('\\', '/').Trim('/');
 
         internal static void RegisterPrefab(string path, Func<GameObject> build)
         {
@@ -871,10 +859,7 @@ namespace UnityEngine
 
         // ---------------------------------------------------------------- host
 
-        internal static void SendApplicationMessage(string name, bool value)
-        {
-            Broadcast(name, value);
-        }
+        internal static void SendApplicationMessage(string name, bool value) => Broadcast(name, value);
 
         internal static List<GameObject> SceneObjectsSnapshot()
         {

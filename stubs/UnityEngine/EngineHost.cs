@@ -16,16 +16,10 @@ namespace UnityEngine
         public static TextWriter Log = Console.Out;
 
         /// <summary>Set once the game called Application.Quit.</summary>
-        public static bool QuitRequested
-        {
-            get { return Engine.quitRequested; }
-        }
+        public static bool QuitRequested => Engine.quitRequested;
 
         /// <summary>Live scene objects, roots and children, in creation order.</summary>
-        public static IEnumerable<GameObject> SceneObjects
-        {
-            get { return Engine.SceneObjectsSnapshot(); }
-        }
+        public static IEnumerable<GameObject> SceneObjects => Engine.SceneObjectsSnapshot();
 
         /// <summary>The folder Application.persistentDataPath names (default: a folder under the temp folder).</summary>
         public static string PersistentDataPath
@@ -45,30 +39,18 @@ namespace UnityEngine
         /// A scene: its build runs in loading mode, where created objects get no message until
         /// the whole scene is built; then they get Awake and OnEnable, then OnLevelWasLoaded.
         /// </summary>
-        public static void RegisterScene(string name, int buildIndex, Action build)
-        {
-            Engine.RegisterScene(name, buildIndex, build);
-        }
+        public static void RegisterScene(string name, int buildIndex, Action build) => Engine.RegisterScene(name, buildIndex, build);
 
         /// <summary>
         /// A prefab at a Resources path. The builder runs in edit mode the first time the path is
         /// loaded; its objects are assets that never get messages, and the result is kept.
         /// </summary>
-        public static void RegisterPrefab(string path, Func<GameObject> build)
-        {
-            Engine.RegisterPrefab(path, build);
-        }
+        public static void RegisterPrefab(string path, Func<GameObject> build) => Engine.RegisterPrefab(path, build);
 
         /// <summary>Loads the scene now, between frames, and wakes it.</summary>
-        public static void LoadFirstScene(int buildIndex)
-        {
-            Engine.RequestLoad(null, buildIndex);
-        }
+        public static void LoadFirstScene(int buildIndex) => Engine.RequestLoad(null, buildIndex);
 
-        public static void Frame()
-        {
-            Engine.RunFrame(FrameStep);
-        }
+        public static void Frame() => Engine.RunFrame(FrameStep);
 
         /// <summary>Runs frames until that many seconds of unscaled time passed, or the game quits.</summary>
         public static void Run(float seconds)
@@ -80,52 +62,28 @@ namespace UnityEngine
             }
         }
 
-        public static void Seed(int seed)
-        {
-            Random.InitState(seed);
-        }
+        public static void Seed(int seed) => Random.InitState(seed);
 
         /// <summary>
         /// Forgets every object (they then compare equal to null), scene, prefab builder, input,
         /// time and engine setting. FrameStep, Log and PersistentDataPath stay as the host set them.
         /// </summary>
-        public static void Reset()
-        {
-            Engine.Reset();
-        }
+        public static void Reset() => Engine.Reset();
 
         /// <summary>The touches of the next frame; they last that one frame.</summary>
-        public static void SetTouches(params Touch[] touches)
-        {
-            Input.SetTouches(touches);
-        }
+        public static void SetTouches(params Touch[] touches) => Input.SetTouches(touches);
 
         /// <summary>Mouse position and button 0; held until changed.</summary>
-        public static void SetMouse(Vector3 position, bool buttonHeld)
-        {
-            Input.SetMouse(position, buttonHeld);
-        }
+        public static void SetMouse(Vector3 position, bool buttonHeld) => Input.SetMouse(position, buttonHeld);
 
         /// <summary>A key pressed in the next frame.</summary>
-        public static void PressKey(KeyCode key)
-        {
-            Input.PressKey(key);
-        }
+        public static void PressKey(KeyCode key) => Input.PressKey(key);
 
         /// <summary>A named button ("Jump", "Roll") pressed in the next frame.</summary>
-        public static void PressButton(string name)
-        {
-            Input.PressButton(name);
-        }
+        public static void PressButton(string name) => Input.PressButton(name);
 
-        public static void SendApplicationFocus(bool focus)
-        {
-            Engine.SendApplicationMessage("OnApplicationFocus", focus);
-        }
+        public static void SendApplicationFocus(bool focus) => Engine.SendApplicationMessage("OnApplicationFocus", focus);
 
-        public static void SendApplicationPause(bool paused)
-        {
-            Engine.SendApplicationMessage("OnApplicationPause", paused);
-        }
+        public static void SendApplicationPause(bool paused) => Engine.SendApplicationMessage("OnApplicationPause", paused);
     }
 }

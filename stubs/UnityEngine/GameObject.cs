@@ -16,9 +16,7 @@ namespace UnityEngine
         /// <summary>Set on a root by DontDestroyOnLoad.</summary>
         internal bool keepOnLoad;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
+        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -28,21 +26,12 @@ namespace UnityEngine
             Engine.RegisterGameObject(this);
         }
 
-        public Transform transform
-        {
-            get { return (Transform)components[0]; }
-        }
+        public Transform transform => (Transform)components[0];
 
         /// <summary>The object itself, as for components.</summary>
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
+        public GameObject gameObject => this;
 
-        public bool activeSelf
-        {
-            get { return activeSelfFlag; }
-        }
+        public bool activeSelf => activeSelfFlag;
 
         public bool activeInHierarchy
         {
@@ -73,10 +62,7 @@ namespace UnityEngine
             set { layerIndex = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return tagName == tag;
-        }
+        public bool CompareTag(string tag) => tagName == tag;
 
         public void SetActive(bool value)
         {
@@ -92,10 +78,7 @@ namespace UnityEngine
             }
         }
 
-        public T AddComponent<T>() where T : Component
-        {
-            return (T)AddComponent(typeof(T));
-        }
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component AddComponent(Type componentType)
         {
@@ -148,10 +131,7 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            return GetComponentInChildren<T>(false);
-        }
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
@@ -159,10 +139,7 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            return GetComponentsInChildren<T>(false);
-        }
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         /// <summary>Depth first, this object first; inactive objects are skipped unless includeInactive.</summary>
         public T[] GetComponentsInChildren<T>(bool includeInactive)

@@ -40,10 +40,10 @@ namespace UnityEngine
             touchPhase = phase;
         }
 
-        public int fingerId { get { return finger; } }
-        public Vector2 position { get { return touchPosition; } }
-        public Vector2 deltaPosition { get { return touchDelta; } }
-        public TouchPhase phase { get { return touchPhase; } }
+        public int fingerId => finger;
+        public Vector2 position => touchPosition;
+        public Vector2 deltaPosition => touchDelta;
+        public TouchPhase phase => touchPhase;
     }
 
     public static class Input
@@ -63,10 +63,7 @@ namespace UnityEngine
         /// <summary>When false, only the first touch is reported.</summary>
         public static bool multiTouchEnabled { get; set; } = true;
 
-        public static int touchCount
-        {
-            get { return multiTouchEnabled ? touchesNow.Length : System.Math.Min(1, touchesNow.Length); }
-        }
+        public static int touchCount => multiTouchEnabled ? touchesNow.Length : System.Math.Min(1, touchesNow.Length);
 
         public static Touch[] touches
         {
@@ -78,41 +75,20 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 mousePosition
-        {
-            get { return mouseNow; }
-        }
+        public static Vector3 mousePosition => mouseNow;
 
-        public static bool GetMouseButton(int button)
-        {
-            return button == 0 && mouseHeld;
-        }
+        public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
 
-        public static bool GetMouseButtonDown(int button)
-        {
-            return button == 0 && mouseHeld && !mouseHeldBefore;
-        }
+        public static bool GetMouseButtonDown(int button) => button == 0 && mouseHeld && !mouseHeldBefore;
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return button == 0 && !mouseHeld && mouseHeldBefore;
-        }
+        public static bool GetMouseButtonUp(int button) => button == 0 && !mouseHeld && mouseHeldBefore;
 
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return keysNow.Contains(key);
-        }
+        public static bool GetKeyDown(KeyCode key) => keysNow.Contains(key);
 
         /// <summary>True in the frame the named button was pressed; unknown names are never pressed.</summary>
-        public static bool GetButtonDown(string buttonName)
-        {
-            return buttonsNow.Contains(buttonName);
-        }
+        public static bool GetButtonDown(string buttonName) => buttonsNow.Contains(buttonName);
 
-        internal static void SetTouches(Touch[] touches)
-        {
-            nextTouches = touches ?? new Touch[0];
-        }
+        internal static void SetTouches(Touch[] touches) => nextTouches = touches ?? new Touch[0];
 
         internal static void SetMouse(Vector3 position, bool held)
         {
@@ -120,15 +96,9 @@ namespace UnityEngine
             nextMouseHeld = held;
         }
 
-        internal static void PressKey(KeyCode key)
-        {
-            nextKeys.Add(key);
-        }
+        internal static void PressKey(KeyCode key) => nextKeys.Add(key);
 
-        internal static void PressButton(string name)
-        {
-            nextButtons.Add(name);
-        }
+        internal static void PressButton(string name) => nextButtons.Add(name);
 
         internal static void BeginFrame()
         {

@@ -10,37 +10,25 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / PI;
         public const float Epsilon = 1.401298E-45f;
 
-        public static float Abs(float f) { return Math.Abs(f); }
-        public static int Abs(int value) { return Math.Abs(value); }
-        public static float Sin(float f) { return (float)Math.Sin(f); }
-        public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
-        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+        public static float Abs(float f) => Math.Abs(f);
+        public static int Abs(int value) => Math.Abs(value);
+        public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static float Ceil(float f) => (float)Math.Ceiling(f);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
 
         /// <summary>1 for zero and positive values, -1 for negative ones (Unity's rule).</summary>
-        public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
 
-        public static float Clamp(float value, float min, float max)
-        {
-            return value < min ? min : (value > max ? max : value);
-        }
+        public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
 
-        public static int Clamp(int value, int min, int max)
-        {
-            return value < min ? min : (value > max ? max : value);
-        }
+        public static int Clamp(int value, int min, int max) => value < min ? min : (value > max ? max : value);
 
-        public static float Clamp01(float value)
-        {
-            return Clamp(value, 0f, 1f);
-        }
+        public static float Clamp01(float value) => Clamp(value, 0f, 1f);
 
         /// <summary>Interpolation with t clamped to 0..1.</summary>
-        public static float Lerp(float a, float b, float t)
-        {
-            return a + (b - a) * Clamp01(t);
-        }
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
         public static float MoveTowards(float current, float target, float maxDelta)
         {
@@ -51,10 +39,7 @@ namespace UnityEngine
             return current + Math.Sign(target - current) * maxDelta;
         }
 
-        public static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-        }
+        public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
 
         /// <summary>Smooth deterministic 2D gradient noise in 0..1.</summary>
         public static float PerlinNoise(float x, float y)
@@ -75,10 +60,7 @@ namespace UnityEngine
             return Clamp01(0.5f + n * 0.7071f);
         }
 
-        private static float Fade(float t)
-        {
-            return t * t * t * (t * (t * 6f - 15f) + 10f);
-        }
+        private static float Fade(float t) => t * t * t * (t * (t * 6f - 15f) + 10f);
 
         private static float Gradient(int ix, int iy, float dx, float dy)
         {
@@ -121,10 +103,7 @@ namespace UnityEngine
         }
 
         /// <summary>A number in 0..1, both ends included.</summary>
-        public static float value
-        {
-            get { return (Next() & 0x7fffff) / (float)0x7fffff; }
-        }
+        public static float value => (Next() & 0x7fffff) / (float)0x7fffff;
 
         /// <summary>min inclusive, max exclusive; with max below min the result lies in (max, min].</summary>
         public static int Range(int min, int max)
@@ -141,10 +120,7 @@ namespace UnityEngine
         }
 
         /// <summary>Both ends included.</summary>
-        public static float Range(float min, float max)
-        {
-            return min + (max - min) * value;
-        }
+        public static float Range(float min, float max) => min + (max - min) * value;
     }
 
     public struct Color
@@ -162,17 +138,15 @@ namespace UnityEngine
             this.a = a;
         }
 
-        public Color(float r, float g, float b) : this(r, g, b, 1f)
-        {
-        }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
 
-        public static Color black { get { return new Color(0f, 0f, 0f, 1f); } }
-        public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
-        public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
-        public static Color green { get { return new Color(0f, 1f, 0f, 1f); } }
-        public static Color blue { get { return new Color(0f, 0f, 1f, 1f); } }
-        public static Color yellow { get { return new Color(1f, 0.92156863f, 0.015686275f, 1f); } }
-        public static Color cyan { get { return new Color(0f, 1f, 1f, 1f); } }
-        public static Color magenta { get { return new Color(1f, 0f, 1f, 1f); } }
+        public static Color black => new Color(0f, 0f, 0f, 1f);
+        public static Color white => new Color(1f, 1f, 1f, 1f);
+        public static Color red => new Color(1f, 0f, 0f, 1f);
+        public static Color green => new Color(0f, 1f, 0f, 1f);
+        public static Color blue => new Color(0f, 0f, 1f, 1f);
+        public static Color yellow => new Color(1f, 0.92156863f, 0.015686275f, 1f);
+        public static Color cyan => new Color(0f, 1f, 1f, 1f);
+        public static Color magenta => new Color(1f, 0f, 1f, 1f);
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): the base of every engine object, with Unity's
 // null rule (a destroyed object compares equal to null), Instantiate, Destroy and DontDestroyOnLoad.
-using System;
 
 namespace UnityEngine
 {
@@ -18,15 +17,9 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        internal bool IsAlive
-        {
-            get { return !destroyed; }
-        }
+        internal bool IsAlive => !destroyed;
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
-        }
+        public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public override bool Equals(object other)
         {
@@ -37,25 +30,13 @@ namespace UnityEngine
             return Same(this, other as Object);
         }
 
-        public override int GetHashCode()
-        {
-            return id;
-        }
+        public override int GetHashCode() => id;
 
-        public static bool operator ==(Object x, Object y)
-        {
-            return Same(x, y);
-        }
+        public static bool operator ==(Object x, Object y) => Same(x, y);
 
-        public static bool operator !=(Object x, Object y)
-        {
-            return !Same(x, y);
-        }
+        public static bool operator !=(Object x, Object y) => !Same(x, y);
 
-        public static implicit operator bool(Object exists)
-        {
-            return !ReferenceEquals(exists, null) && exists.IsAlive;
-        }
+        public static implicit operator bool(Object exists) => !ReferenceEquals(exists, null) && exists.IsAlive;
 
         private static bool Same(Object x, Object y)
         {
@@ -76,31 +57,17 @@ namespace UnityEngine
             return ReferenceEquals(x, y);
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
-        }
+        public static Object Instantiate(Object original) => Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, true, position, rotation);
-        }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, true, position, rotation);
 
         public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
-        }
+            => (T)Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
 
         /// <summary>Destroys the object at the end of the current frame, or t seconds of game time later.</summary>
-        public static void Destroy(Object obj, float t = 0f)
-        {
-            Engine.QueueDestroy(obj, t);
-        }
+        public static void Destroy(Object obj, float t = 0f) => Engine.QueueDestroy(obj, t);
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
+        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
 
         /// <summary>Keeps the root of the object's hierarchy alive across scene loads.</summary>
         public static void DontDestroyOnLoad(Object target)

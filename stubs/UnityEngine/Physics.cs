@@ -20,8 +20,8 @@ namespace UnityEngine
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 min { get { return m_Center - m_Extents; } }
-        public Vector3 max { get { return m_Center + m_Extents; } }
+        public Vector3 min => m_Center - m_Extents;
+        public Vector3 max => m_Center + m_Extents;
 
         public bool Intersects(Bounds other)
         {
@@ -66,13 +66,10 @@ namespace UnityEngine
             m_Direction = direction.normalized;
         }
 
-        public Vector3 origin { get { return m_Origin; } }
-        public Vector3 direction { get { return m_Direction; } }
+        public Vector3 origin => m_Origin;
+        public Vector3 direction => m_Direction;
 
-        public Vector3 GetPoint(float distance)
-        {
-            return m_Origin + m_Direction * distance;
-        }
+        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
     }
 
     public struct RaycastHit
@@ -81,10 +78,10 @@ namespace UnityEngine
         internal Vector3 hitPoint;
         internal float hitDistance;
 
-        public Collider collider { get { return hitCollider; } }
-        public Transform transform { get { return ReferenceEquals(hitCollider, null) ? null : hitCollider.transform; } }
-        public Vector3 point { get { return hitPoint; } }
-        public float distance { get { return hitDistance; } }
+        public Collider collider => hitCollider;
+        public Transform transform => ReferenceEquals(hitCollider, null) ? null : hitCollider.transform;
+        public Vector3 point => hitPoint;
+        public float distance => hitDistance;
     }
 
     public struct LayerMask
@@ -175,10 +172,7 @@ namespace UnityEngine
             size = Vector3.zero;
         }
 
-        internal override void OnSceneRegister()
-        {
-            Physics.colliders.Add(this);
-        }
+        internal override void OnSceneRegister() => Physics.colliders.Add(this);
     }
 
     public class BoxCollider : Collider
@@ -301,10 +295,7 @@ namespace UnityEngine
             return any;
         }
 
-        private static bool Usable(Collider c)
-        {
-            return !c.destroyed && c.enabled && c.gameObject.activeInHierarchy;
-        }
+        private static bool Usable(Collider c) => !c.destroyed && c.enabled && c.gameObject.activeInHierarchy;
 
         /// <summary>
         /// Finds the overlapping pairs (one side a trigger, one side with a Rigidbody, not the same

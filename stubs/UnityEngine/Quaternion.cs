@@ -20,10 +20,7 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public static Quaternion identity
-        {
-            get { return new Quaternion(0f, 0f, 0f, 1f); }
-        }
+        public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
@@ -46,15 +43,9 @@ namespace UnityEngine
                 v.z + q.w * tz + (q.x * ty - q.y * tx));
         }
 
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return AxisRotation(Vector3.up, y) * AxisRotation(Vector3.right, x) * AxisRotation(Vector3.forward, z);
-        }
+        public static Quaternion Euler(float x, float y, float z) => AxisRotation(Vector3.up, y) * AxisRotation(Vector3.right, x) * AxisRotation(Vector3.forward, z);
 
-        public static Quaternion Euler(Vector3 euler)
-        {
-            return Euler(euler.x, euler.y, euler.z);
-        }
+        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
         public Vector3 eulerAngles
         {
@@ -80,10 +71,7 @@ namespace UnityEngine
             }
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            return AxisRotation(axis.normalized, angle);
-        }
+        public static Quaternion AngleAxis(float angle, Vector3 axis) => AxisRotation(axis.normalized, angle);
 
         /// <summary>Rotation whose forward is the given direction and whose up is as close to upwards as possible.</summary>
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -113,10 +101,7 @@ namespace UnityEngine
             return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
         }
 
-        public static float Dot(Quaternion a, Quaternion b)
-        {
-            return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        }
+        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         /// <summary>Angle in degrees between two rotations.</summary>
         public static float Angle(Quaternion a, Quaternion b)
@@ -140,10 +125,7 @@ namespace UnityEngine
                 a.w + (b.w - a.w) * t).Normalized();
         }
 
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
 
         public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
         {
@@ -242,9 +224,6 @@ namespace UnityEngine
             return degrees;
         }
 
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-        }
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
     }
 }

@@ -14,9 +14,7 @@ namespace UnityEngine
         public Color color { get { return m_Color; } set { m_Color = value; } }
     }
 
-    public class Sprite : Object
-    {
-    }
+    public class Sprite : Object { }
 
     public class Renderer : Component
     {
@@ -29,9 +27,7 @@ namespace UnityEngine
         public Material material { get { return m_Material; } set { m_Material = value; } }
     }
 
-    public class MeshRenderer : Renderer
-    {
-    }
+    public class MeshRenderer : Renderer { }
 
     public class Projector : Behaviour
     {
@@ -84,19 +80,10 @@ namespace UnityEngine
             return new Ray(origin, turn * local);
         }
 
-        internal override void OnSceneRegister()
-        {
-            cameras.Add(this);
-        }
+        internal override void OnSceneRegister() => cameras.Add(this);
 
-        internal override void OnSceneUnregister()
-        {
-            cameras.Remove(this);
-        }
+        internal override void OnSceneUnregister() => cameras.Remove(this);
 
-        internal static void Reset()
-        {
-            cameras = new List<Camera>();
-        }
+        internal static void Reset() => cameras = new List<Camera>();
     }
 }

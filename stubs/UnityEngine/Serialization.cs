@@ -61,15 +61,9 @@ namespace UnityEngine
             return IsLeaf(t) || IsSerializableClass(t) || IsSerializableStruct(t);
         }
 
-        private static bool IsElement(Type t)
-        {
-            return !t.IsArray && !IsList(t) && IsSerializable(t);
-        }
+        private static bool IsElement(Type t) => !t.IsArray && !IsList(t) && IsSerializable(t);
 
-        private static bool IsList(Type t)
-        {
-            return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-        }
+        private static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
         /// <summary>Values copied as they are: primitives, enums, strings, the engine's own structs, and object references.</summary>
         private static bool IsLeaf(Type t)
@@ -84,15 +78,9 @@ namespace UnityEngine
                 && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t);
         }
 
-        private static bool IsSerializableClass(Type t)
-        {
-            return t.IsClass && !t.IsAbstract && IsUserType(t);
-        }
+        private static bool IsSerializableClass(Type t) => t.IsClass && !t.IsAbstract && IsUserType(t);
 
-        private static bool IsSerializableStruct(Type t)
-        {
-            return t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Assembly != typeof(Object).Assembly && IsUserType(t);
-        }
+        private static bool IsSerializableStruct(Type t) => t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Assembly != typeof(Object).Assembly && IsUserType(t);
 
         private static object NewInstance(Type t)
         {
@@ -109,10 +97,7 @@ namespace UnityEngine
         // ------------------------------------------------------------ defaults
 
         /// <summary>Gives null serialized fields what Unity's serializer would: "", empty lists and arrays, new [Serializable] objects.</summary>
-        internal static void FillDefaults(object target)
-        {
-            FillDefaults(target, 0);
-        }
+        internal static void FillDefaults(object target) => FillDefaults(target, 0);
 
         private static void FillDefaults(object target, int depth)
         {
@@ -166,10 +151,7 @@ namespace UnityEngine
             return value;
         }
 
-        private static bool NeedsFill(Type element)
-        {
-            return element == typeof(string) || IsSerializableClass(element) || IsSerializableStruct(element);
-        }
+        private static bool NeedsFill(Type element) => element == typeof(string) || IsSerializableClass(element) || IsSerializableStruct(element);
 
         // ------------------------------------------------------------ copy
 

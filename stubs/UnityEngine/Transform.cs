@@ -17,10 +17,7 @@ namespace UnityEngine
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
 
-        internal Transform(GameObject owner)
-        {
-            this.owner = owner;
-        }
+        internal Transform(GameObject owner) => this.owner = owner;
 
         public Vector3 localPosition
         {
@@ -111,20 +108,11 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 forward
-        {
-            get { return rotation * Vector3.forward; }
-        }
+        public Vector3 forward => rotation * Vector3.forward;
 
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
-        }
+        public Vector3 right => rotation * Vector3.right;
 
-        public Vector3 up
-        {
-            get { return rotation * Vector3.up; }
-        }
+        public Vector3 up => rotation * Vector3.up;
 
         /// <summary>Setting the parent keeps the world pose, like SetParent(p).</summary>
         public Transform parent
@@ -133,20 +121,11 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
+        public int childCount => children.Count;
 
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
+        public Transform GetChild(int index) => children[index];
 
-        public void SetParent(Transform parent)
-        {
-            SetParent(parent, true);
-        }
+        public void SetParent(Transform parent) => SetParent(parent, true);
 
         public void SetParent(Transform parent, bool worldPositionStays)
         {
@@ -198,10 +177,7 @@ namespace UnityEngine
             }
         }
 
-        private static float Divide(float a, float b)
-        {
-            return b == 0f ? a : a / b;
-        }
+        private static float Divide(float a, float b) => b == 0f ? a : a / b;
 
         /// <summary>The direct child with this name; a path "a/b" walks down through children.</summary>
         public Transform FindChild(string name)
@@ -227,15 +203,9 @@ namespace UnityEngine
             return current;
         }
 
-        public Vector3 TransformPoint(Vector3 position)
-        {
-            return LocalToWorld().MultiplyPoint(position);
-        }
+        public Vector3 TransformPoint(Vector3 position) => LocalToWorld().MultiplyPoint(position);
 
-        public Vector3 InverseTransformPoint(Vector3 position)
-        {
-            return LocalToWorld().Inverse().MultiplyPoint(position);
-        }
+        public Vector3 InverseTransformPoint(Vector3 position) => LocalToWorld().Inverse().MultiplyPoint(position);
 
         public void LookAt(Vector3 worldPosition)
         {
@@ -248,10 +218,7 @@ namespace UnityEngine
         }
 
         /// <summary>Rotates by Euler angles in local space.</summary>
-        public void Rotate(Vector3 eulerAngles)
-        {
-            localRotation = m_LocalRotation * Quaternion.Euler(eulerAngles);
-        }
+        public void Rotate(Vector3 eulerAngles) => localRotation = m_LocalRotation * Quaternion.Euler(eulerAngles);
 
         /// <summary>Walks the children by index like Unity, so removing the current child skips the next.</summary>
         public IEnumerator GetEnumerator()

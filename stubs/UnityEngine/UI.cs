@@ -14,20 +14,11 @@ namespace UnityEngine.Events
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
 
-        public void AddListener(UnityAction call)
-        {
-            listeners.Add(call);
-        }
+        public void AddListener(UnityAction call) => listeners.Add(call);
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
+        public void RemoveListener(UnityAction call) => listeners.Remove(call);
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
+        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
         {
@@ -54,15 +45,10 @@ namespace UnityEngine.UI
         public Color color { get { return m_Color; } set { m_Color = value; } }
 
         /// <summary>Whether a pointer at the screen point hits this graphic: here, while it is shown.</summary>
-        public virtual bool Raycast(Vector2 sp, Camera eventCamera)
-        {
-            return enabled && gameObject.activeInHierarchy;
-        }
+        public virtual bool Raycast(Vector2 sp, Camera eventCamera) => enabled && gameObject.activeInHierarchy;
 
         /// <summary>Fills the vertices to draw; nothing is drawn here, so nothing calls it.</summary>
-        protected virtual void OnFillVBO(List<UIVertex> vbo)
-        {
-        }
+        protected virtual void OnFillVBO(List<UIVertex> vbo) { }
     }
 
     public class Text : Graphic
@@ -93,9 +79,7 @@ namespace UnityEngine.UI
     public class Button : MonoBehaviour
     {
         [Serializable]
-        public class ButtonClickedEvent : Events.UnityEvent
-        {
-        }
+        public class ButtonClickedEvent : Events.UnityEvent { }
 
         [SerializeField]
         private bool m_Interactable = true;
@@ -107,9 +91,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 
         /// <summary>The Image on the button's object.</summary>
-        public Image image
-        {
-            get { return GetComponent<Image>(); }
-        }
+        public Image image => GetComponent<Image>();
     }
 }
