@@ -24,7 +24,7 @@ public class WayPointGrid : MonoBehaviour
     public void GenerateGrid()
     {
         GameObject prefab = Resources.Load<GameObject>("Engine/WayPoint");
-        float spacing = (float)trackSegment.segmentLength / Mathf.Max(1, waypointsPerLane - 1);
+        float spacing = (float)trackSegment.segmentLength / (waypointsPerLane - 1);
 
         leftLane.Clear();
         middleLane.Clear();
@@ -104,7 +104,7 @@ public class WayPointGrid : MonoBehaviour
 
     public static TrackLane GetClosestLane(Transform target)
     {
-        int lane = Mathf.Clamp(Mathf.RoundToInt(target.position.x / laneWidth), -1, 1);
+        int lane = Mathf.Clamp(Mathf.FloorToInt(target.position.x / laneWidth + 0.5f), -1, 1);
         return (TrackLane)lane;
     }
 

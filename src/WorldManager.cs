@@ -117,7 +117,7 @@ public class WorldManager : MonoBehaviour
             return TrackBuilder.path + testSet[testSetIndex++ % testSet.Count].name;
         }
 
-        int level = Mathf.Min(GameRuntimeData.instance.currentDifficultyLevel, levels.Length - 1);
+        int level = Mathf.Clamp(GameRuntimeData.instance.currentDifficultyLevel, 0, levels.Length - 1);
         while (level > 0 && levels[level].Count == 0)
         {
             level--;
