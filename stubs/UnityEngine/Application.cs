@@ -133,7 +133,8 @@ namespace UnityEngine
 
         public static void LogError(object message) => Write("Error: " + Text(message));
 
-        public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
+        public static void LogException(Exception exception)
+            => Write(exception.GetType().Name + ": " + exception.Message + Environment.NewLine + exception.StackTrace);
 
         internal static void Write(string line)
         {

@@ -617,7 +617,8 @@ namespace UnityEngine
             invokes.Add(new InvokeRequest { owner = mb, method = methodName, due = time + delay });
         }
 
-        internal static void CancelInvokes(MonoBehaviour mb, string methodName) => invokes.RemoveAll(r => ReferenceEquals(r.owner, mb) && (methodName == null || r.method == methodName));
+        internal static void CancelInvokes(MonoBehaviour mb, string methodName)
+            => invokes.RemoveAll(r => ReferenceEquals(r.owner, mb) && (methodName == null || r.method == methodName));
 
         private static void FireInvokes()
         {

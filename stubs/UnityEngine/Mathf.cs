@@ -39,7 +39,8 @@ namespace UnityEngine
             return current + Math.Sign(target - current) * maxDelta;
         }
 
-        public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+        public static bool Approximately(float a, float b)
+            => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
 
         /// <summary>Smooth deterministic 2D gradient noise in 0..1.</summary>
         public static float PerlinNoise(float x, float y)

@@ -59,7 +59,8 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original) => Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate(original, true, position, rotation);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+            => Cloner.Instantiate(original, true, position, rotation);
 
         public static T Instantiate<T>(T original) where T : Object
             => (T)Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);

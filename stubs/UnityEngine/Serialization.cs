@@ -80,7 +80,8 @@ namespace UnityEngine
 
         private static bool IsSerializableClass(Type t) => t.IsClass && !t.IsAbstract && IsUserType(t);
 
-        private static bool IsSerializableStruct(Type t) => t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Assembly != typeof(Object).Assembly && IsUserType(t);
+        private static bool IsSerializableStruct(Type t)
+            => t.IsValueType && !t.IsPrimitive && !t.IsEnum && t.Assembly != typeof(Object).Assembly && IsUserType(t);
 
         private static object NewInstance(Type t)
         {
@@ -151,7 +152,8 @@ namespace UnityEngine
             return value;
         }
 
-        private static bool NeedsFill(Type element) => element == typeof(string) || IsSerializableClass(element) || IsSerializableStruct(element);
+        private static bool NeedsFill(Type element)
+            => element == typeof(string) || IsSerializableClass(element) || IsSerializableStruct(element);
 
         // ------------------------------------------------------------ copy
 
