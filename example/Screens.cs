@@ -1,0 +1,10 @@
+namespace Example
+{
+    public static class Screens
+    {
+        public static string Describe()
+        {
+            return "";
+        }
+    }
+}
