@@ -44,7 +44,8 @@ namespace Example
         }
 
         /// <summary>
-        /// Loads the boot scene, which starts the framework and goes on to the level.
+        /// Loads the boot scene, which starts the framework, and presses its play button, which goes
+        /// on to the level through the loading panel.
         /// </summary>
         public void Start()
         {
@@ -54,6 +55,8 @@ namespace Example
             Prefabs.Register();
             Scenes.Register();
             EngineHost.LoadFirstScene(Scenes.BootIndex);
+            Wait(0.5f);
+            Press("play");
             Wait(1f);
         }
 

@@ -1,10 +1,71 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using TabTale;
+using UnityEngine;
+using UnityEngine.UI;
+
 namespace Example
 {
+    /// <summary>
+    /// Prints what the screen shows: the scene, the visible panels, texts and buttons, and the run.
+    /// </summary>
     public static class Screens
     {
+        private static readonly string[] stateNames = { "RUN", "GROUND", "JUMP", "FALL", "ROLL", "STEP_LEFT", "STEP_RIGHT", "RUSH", "FLY", "CLIPPING" };
+        private static readonly int[] stateBits = { PlayerStates.RUN, PlayerStates.GROUND, PlayerStates.JUMP, PlayerStates.FALL, PlayerStates.ROLL, PlayerStates.STEP_LEFT, PlayerStates.STEP_RIGHT, PlayerStates.RUSH, PlayerStates.FLY, PlayerStates.CLIPPING };
+
         public static string Describe()
         {
-            return "";
+            StringBuilder screen = new StringBuilder();
+            screen.AppendLine("scene: " + Application.loadedLevelName);
+
+            GameObject canvas = EngineHost.SceneObjects.FirstOrDefault(o => o.transform.parent == null && o.activeInHierarchy && (o.name == "Canvas" || o.name == "StoreCanvas"));
+            if (canvas != null)
+            {
+                screen.AppendLine("panels: " + string.Join(", ", Children(canvas.transform).Where(t => t.gameObject.activeSelf && t.GetComponent<Button>() == null).Select(t => t.name)));
+                screen.AppendLine("texts: " + string.Join(", ", canvas.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text.Trim())).Select(t => t.name + " \"" + t.text + "\"")));
+                screen.AppendLine("buttons: " + string.Join(", ", canvas.GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => b.name).Distinct()));
+            }
+
+            if (Application.loadedLevel == Scenes.LevelIndex && PlayerController.instance != null)
+            {
+                PlayerController player = PlayerController.instance;
+                Vector3 position = player.transform.position;
+                List<string> states = new List<string>();
+                for (int i = 0; i < stateBits.Length; i++)
+                {
+                    if ((PlayerController.state & stateBits[i]) == stateBits[i])
+                    {
+                        states.Add(stateNames[i]);
+                    }
+                }
+                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: {0}, lane {1}, {2}, at ({3:0.00}, {4:0.00}, {5:0.00}), speed {6:0.0}",
+                    UnlockCharacterManager.Core.CurrentCharacter.GameName, player.currentLane, string.Join(" ", states), position.x, position.y, position.z, GameRuntimeData.GetFinalCurrentSpeed(true)));
+
+                GameStats stats = GameManager.gameStats;
+                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "run: score {0}, honey {1}, hearts {2}, top score {3}, difficulty {4}",
+                    (int)stats.currentScore, stats.currentSoftCurrencyCount, stats.matchStateModel.currencyStateModel.GetCurrencyAmount(Currency.hardCurrency),
+                    stats.progressStateModel.GetTopScore(), GameRuntimeData.instance.currentDifficultyLevel));
+                screen.AppendLine("track: " + string.Join(", ", GameManager.worldManager.activeTrackSegments.Select(s => s.name)));
+                screen.AppendLine("chasers: " + GameManager.npcBase.chaser.currentState);
+            }
+            else if (Application.loadedLevel == Scenes.StoreIndex && CharacterSelectSystem.Core != null)
+            {
+                int index = CharacterSelectSystem.Core.currentCharacterIndex;
+                UnlockCharacterData selected = UnlockCharacterManager.Core.ListOfCharacters[index];
+                screen.AppendLine(string.Format("selected: {0} ({1}), {2}", selected.GameName, index, selected.owned ? "owned" : "locked"));
+            }
+            return screen.ToString();
+        }
+
+        private static IEnumerable<Transform> Children(Transform parent)
+        {
+            foreach (Transform child in parent)
+            {
+                yield return child;
+            }
         }
     }
 }
