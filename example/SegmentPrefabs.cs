@@ -91,7 +91,7 @@ namespace Example
             });
             Village(1, "VillageCastle", 4, s =>
             {
-                s.Castle(3f);
+                s.Castle(4f);
                 s.Obstacle(Left, 4f, ObstacleType.OBSTACLE_BARREL, ObstacleType.OBSTACLE_PIG_01);
                 s.Obstacle(Right, 5.5f, ObstacleType.OBSTACLE_HURDLE);
                 s.Coins(Left, 1f, 2f);
@@ -114,7 +114,7 @@ namespace Example
             });
             Forest(1, "ForestCastle", 4, s =>
             {
-                s.Castle(3f);
+                s.Castle(4f);
                 s.Obstacle(Left, 4.5f, ObstacleType.OBSTACLE_TREE_STUMP);
                 s.Obstacle(Right, 3f, ObstacleType.OBSTACLE_GOPHER);
                 s.Coins(Left, 1f, 2.5f);
