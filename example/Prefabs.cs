@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -11,7 +12,6 @@ namespace Example
     /// </summary>
     public static class Prefabs
     {
-        public const int DefaultLayer = 0;
         public const int ObstacleLayer = 9;
         public const int MagnetLayer = 10;
         public const int PickupLayer = 11;
@@ -42,7 +42,7 @@ namespace Example
         /// Registers a builder whose root is named after the path, as a prefab file is. What the
         /// authoring code logs while it builds stays in the editor; only errors come through.
         /// </summary>
-        public static void Add(string path, Func<GameObject> build)
+        internal static void Add(string path, Func<GameObject> build)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
             EngineHost.RegisterPrefab(path, () =>
@@ -63,12 +63,12 @@ namespace Example
         }
 
         /// <summary>An empty object standing for a model.</summary>
-        public static GameObject Blank(string name, Transform parent = null)
+        internal static GameObject Blank(string name, Transform parent = null)
         {
             return Build.Object(name, parent);
         }
 
-        public static void SetLayer(GameObject gameObject, int layer)
+        internal static void SetLayer(GameObject gameObject, int layer)
         {
             gameObject.layer = layer;
             foreach (Transform child in gameObject.transform)
@@ -77,7 +77,7 @@ namespace Example
             }
         }
 
-        public static InteractionEffectsSet Effects(string sound, string effect, string animationTrigger = "")
+        internal static InteractionEffectsSet Effects(string sound, string effect, string animationTrigger = "")
         {
             InteractionEffectsSet set = new InteractionEffectsSet();
             set.soundEffect = sound;
@@ -157,7 +157,7 @@ namespace Example
         {
             WayPointGrid grid = Build.Add<WayPointGrid>("BridgeWaypointGrid");
             grid.waypointsPerLane = 3;
-            System.Collections.Generic.List<WayPoint>[] lanes = { grid.leftLane, grid.middleLane, grid.rightLane };
+            List<WayPoint>[] lanes = { grid.leftLane, grid.middleLane, grid.rightLane };
             for (int l = 0; l < lanes.Length; l++)
             {
                 TrackLane lane = (TrackLane)(l - 1);
