@@ -57,7 +57,6 @@ namespace Example
             EngineHost.LoadFirstScene(Scenes.BootIndex);
             Wait(0.5f);
             Press("play");
-            Wait(1f);
         }
 
         public void Execute(string line)

@@ -325,12 +325,13 @@ namespace Example
             ui.genericWaitBox.SetActive(false);
 
             // Panels that slide in and out, each between a hidden and a shown spot.
-            slides.softCurrencyPanel = Slide(honeyPanel.transform, canvas);
-            slides.hardCurrencyPanel = Slide(heartsPanel.transform, canvas);
-            slides.revivePanel = Slide(revive, canvas);
-            slides.pauseButton = Slide(ui.pauseHudButton.transform, canvas);
-            slides.rushPowerupBar = Slide(ui.HRbar.transform, canvas);
-            slides.unlockBanner = Slide(ui.BanerToUnlock.transform, canvas);
+            Transform spots = Example.Build.Object("SlideSpots").transform;
+            slides.softCurrencyPanel = Slide(honeyPanel.transform, spots);
+            slides.hardCurrencyPanel = Slide(heartsPanel.transform, spots);
+            slides.revivePanel = Slide(revive, spots);
+            slides.pauseButton = Slide(ui.pauseHudButton.transform, spots);
+            slides.rushPowerupBar = Slide(ui.HRbar.transform, spots);
+            slides.unlockBanner = Slide(ui.BanerToUnlock.transform, spots);
 
             // The main menu's jars that the chasers steal in the intro.
             menu.canvas = canvas.gameObject;
@@ -349,13 +350,13 @@ namespace Example
             return Example.Build.Object(name, parent);
         }
 
-        private static UISlideElement Slide(Transform element, Transform canvas)
+        private static UISlideElement Slide(Transform element, Transform spots)
         {
             Vector3 shown = element.position;
             UISlideElement slide = new UISlideElement();
             slide.slideElement = element;
-            slide.activePosition = Example.Build.Object(element.name + "Shown", canvas, shown).transform;
-            slide.inactivePosition = Example.Build.Object(element.name + "Hidden", canvas, shown + new Vector3(0f, 300f, 0f)).transform;
+            slide.activePosition = Example.Build.Object(element.name + "Shown", spots, shown).transform;
+            slide.inactivePosition = Example.Build.Object(element.name + "Hidden", spots, shown + new Vector3(0f, 300f, 0f)).transform;
             slide.targetPosition = slide.activePosition;
             slide.activateSpeed = 1500f;
             slide.deactivateSpeed = 1500f;
