@@ -210,7 +210,7 @@ namespace Example
             return EngineHost.SceneObjects
                 .Where(o => o.activeInHierarchy)
                 .Select(o => o.GetComponent<Button>())
-                .Where(b => b != null)
+                .Where(b => b != null && Screens.OnScreen(b.gameObject))
                 .ToList();
         }
 

@@ -33,7 +33,6 @@ namespace Example
             Example.Build.Add<TrackBuilder>("TrackBuilder");
             Example.Build.Add<PlayerInput>("PlayerInput");
             Example.Build.Add<GAevents>("GAevents");
-            Example.Build.Add<PublishingEvents>("PublishingEvents");
             Example.Build.Add<GameRuntimeData>("GameRuntimeData");
             Example.Build.Add<EffectManager>("EffectManager");
 
@@ -208,6 +207,8 @@ namespace Example
             ui.moreGamesButton = Panel("moregames", canvas);
             Example.Build.Button("exit", ui.mainMenuPanel.transform, menu.ExitApplication);
             ui.BanerToUnlock = Panel("NextCharacterBanner", canvas);
+            ui.BanerToUnlock.SetActive(false);
+            ui.dontShowBanner = false;
             ui.NextCharBannerText = Example.Build.Text("nextCharacterUnit", ui.BanerToUnlock.transform);
             ui.NextCharBannerPointsNumber = Example.Build.Text("nextCharacterNeeds", ui.BanerToUnlock.transform);
             ui.SmallBearIcon = Example.Build.Add<Image>("nextCharacterIcon", ui.BanerToUnlock.transform);
@@ -244,7 +245,7 @@ namespace Example
             // Pause.
             ui.pauseGamePanel = Panel("PausePanel", canvas);
             Example.Build.Button("resume", ui.pauseGamePanel.transform, ui.OnResume);
-            Example.Build.Button("restart", ui.pauseGamePanel.transform, menu.ResetLevel);
+            Example.Build.Button("restart", ui.pauseGamePanel.transform, menu.ResetLevel).onClick.AddListener(() => ui.pauseGamePanel.SetActive(false));
             Example.Build.Button("home", ui.pauseGamePanel.transform, menu.RetryRun);
             ui.pauseGamePanel.SetActive(false);
 
@@ -303,10 +304,12 @@ namespace Example
             Example.Build.Button("privacy", settings, privacy.PolicyBttn);
             Example.Build.Button("quit", settings, ui.Quit);
             Example.Build.Button("closesettings", settings, ui.HideSettingsModal);
-            social.gpLoggedIn = Panel("googleSignedIn", settings);
-            social.gpLoggedOut = Panel("googleSignedOut", settings);
-            social.fbLoggedIn = Panel("facebookSignedIn", settings);
-            social.fbLoggedOut = Panel("facebookSignedOut", settings);
+            social.gpLoggedIn = Example.Build.Text("googleSignedIn", settings, "Google Play: signed in").gameObject;
+            social.gpLoggedOut = Example.Build.Text("googleSignedOut", settings, "Google Play: signed out").gameObject;
+            social.fbLoggedIn = Example.Build.Text("facebookSignedIn", settings, "Facebook: logged in").gameObject;
+            social.fbLoggedOut = Example.Build.Text("facebookSignedOut", settings, "Facebook: logged out").gameObject;
+            social.gpLoggedIn.SetActive(false);
+            social.fbLoggedIn.SetActive(false);
             ui.settingsModal.SetActive(false);
             ui.EndGameDialog = Panel("QuitDialog", canvas);
             Example.Build.Button("cancelquit", ui.EndGameDialog.transform, ui.CancelQuit);

@@ -42,13 +42,14 @@ namespace Example
         }
 
         /// <summary>
-        /// The boot scene: the framework's start, the loading panel, the shop, the character rows and
-        /// the UI camera, all kept for the whole game. Its play button shows the loading panel and the
-        /// host goes on to "Level".
+        /// The boot scene: the framework's start with its publishing events, the loading panel, the
+        /// shop, the character rows and the UI camera, all kept for the whole game. Its play button
+        /// shows the loading panel and the host goes on to "Level".
         /// </summary>
         private static void BuildBoot()
         {
-            Build.Add<GameApplication>("Framework");
+            GameApplication framework = Build.Add<GameApplication>("Framework");
+            Build.Add<PublishingEvents>("PublishingEvents", framework.transform);
 
             Transform canvas = Build.Object("BootCanvas").transform;
             loadingPanel = Build.Object("LoadingPanel");
@@ -135,7 +136,8 @@ namespace Example
 
         /// <summary>
         /// The store: the carousel and its panels, the touch reader, the tweens and a camera looking
-        /// at the carousel.
+        /// at the carousel. Its play button starts a new game (StartNewGame, which needs the main
+        /// menu that "Level" registered, so it has its place here and not in the boot scene).
         /// </summary>
         private static void BuildStore()
         {
@@ -183,6 +185,7 @@ namespace Example
             ui.BTNUnlockMysteryText = Build.Text("price", Build.Button("unlockmystery", ui.UnlockMysteryHolder, store.onButtonUnlockMysteryTap).transform);
             Build.Button("run", ui.DefaultHolder, store.onButtonRunTap);
             Build.Button("back", storeCanvas, store.onButtonBackTap);
+            Build.Button("play", storeCanvas, Build.Add<StartNewGame>("StartNewGame").StartNewGameLevel);
             Build.Button("closepopup", ui.UnlockPopUpHolder, store.onButtonClosePopUp);
             Build.Button("usenow", ui.UnlockPopUpHolder, store.onButtonUseNow);
 

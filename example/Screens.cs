@@ -24,9 +24,9 @@ namespace Example
             GameObject canvas = EngineHost.SceneObjects.FirstOrDefault(o => o.transform.parent == null && o.activeInHierarchy && (o.name == "Canvas" || o.name == "StoreCanvas"));
             if (canvas != null)
             {
-                screen.AppendLine("panels: " + string.Join(", ", Children(canvas.transform).Where(t => t.gameObject.activeSelf && t.GetComponent<Button>() == null).Select(t => t.name)));
-                screen.AppendLine("texts: " + string.Join(", ", canvas.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text.Trim())).Select(t => t.name + " \"" + t.text + "\"")));
-                screen.AppendLine("buttons: " + string.Join(", ", canvas.GetComponentsInChildren<Button>().Where(b => b.interactable).Select(b => b.name).Distinct()));
+                screen.AppendLine("panels: " + string.Join(", ", Children(canvas.transform).Where(t => t.gameObject.activeSelf && OnScreen(t.gameObject) && t.GetComponent<Button>() == null).Select(t => t.name)));
+                screen.AppendLine("texts: " + string.Join(", ", canvas.GetComponentsInChildren<Text>().Where(t => OnScreen(t.gameObject) && !string.IsNullOrEmpty(t.text.Trim())).Select(t => t.name + " \"" + t.text + "\"")));
+                screen.AppendLine("buttons: " + string.Join(", ", canvas.GetComponentsInChildren<Button>().Where(b => b.interactable && OnScreen(b.gameObject)).Select(b => b.name).Distinct()));
             }
 
             if (Application.loadedLevel == Scenes.LevelIndex && PlayerController.instance != null)
@@ -58,6 +58,28 @@ namespace Example
                 screen.AppendLine(string.Format("selected: {0} ({1}), {2}", selected.GameName, index, selected.owned ? "owned" : "locked"));
             }
             return screen.ToString();
+        }
+
+        /// <summary>
+        /// False for what lies on a sliding panel parked at its hidden spot: the panel is off the
+        /// screen there even while it is active.
+        /// </summary>
+        public static bool OnScreen(GameObject gameObject)
+        {
+            UISlideSystem slides = EngineHost.SceneObjects.Select(o => o.GetComponent<UISlideSystem>()).FirstOrDefault(s => s != null);
+            if (slides == null)
+            {
+                return true;
+            }
+            UISlideElement[] elements = { slides.softCurrencyPanel, slides.hardCurrencyPanel, slides.revivePanel, slides.pauseButton, slides.rushPowerupBar, slides.unlockBanner };
+            for (Transform t = gameObject.transform; t != null; t = t.parent)
+            {
+                if (elements.Any(e => e.slideElement == t && t.position == e.inactivePosition.position))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
 
         private static IEnumerable<Transform> Children(Transform parent)

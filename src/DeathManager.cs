@@ -161,14 +161,13 @@ public class DeathManager : GameView
         {
             GameManager.userInterface.SmallBearIcon.sprite = nextCharacter.Icon;
             GameManager.userInterface.NextCharBannerPointsNumber.text = pointsLeft.ToString();
-            // Both branches show the same label.
             if (nextCharacter.UnlockType == EUnlockType.WithHoney)
             {
                 GameManager.userInterface.NextCharBannerText.text = "honey";
             }
             else
             {
-                GameManager.userInterface.NextCharBannerText.text = "honey";
+                GameManager.userInterface.NextCharBannerText.text = "points";
             }
         }
         else

@@ -41,7 +41,6 @@ public class GAevents : GameView
 	public void QuitTheApp()
 	{
 		SessionLenght();
-		RunsPerSession();
 	}
 
 	public void SessionLenght()

@@ -249,12 +249,10 @@ public class UnlockCharacterManager : GameView
             if (ucd.owned)
                 continue;
 
-            // Each check uses the total computed before any purchase, not the balance left after
-            // earlier buys in this loop.
             if (allSoftCurrencies - ucd.Price >= 0)
             {
                 currencyStateModel.DecreaseCurrency(Currency.softCurrency, ucd.Price);
-                // Stores the pre-purchase total, not the total minus the price.
+                allSoftCurrencies -= ucd.Price;
                 GameManager.gameStats.SetTotalSoftCurrency(allSoftCurrencies);
 
                 list.Add(ucd);
@@ -277,8 +275,11 @@ public class UnlockCharacterManager : GameView
         int allScores = 0;
         int allSoftCurrencies = 0;
 
-        // Unlike GetUnlockedCharacters, the stored total score is not added here; only the current
-        // run's score counts.
+        GameElementData geScore = progressStateModel.GetProgress(GameProgress.TOTAL_SCORE.ToString());
+        if (geScore != null)
+        {
+            allScores = geScore.value;
+        }
         allSoftCurrencies = currencyStateModel.GetCurrency(Currency.softCurrency).value;
 
         allScores += (int)GameManager.gameStats.currentScore;

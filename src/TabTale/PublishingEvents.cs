@@ -26,7 +26,6 @@ namespace TabTale
 
         public void Init(ICoroutineFactory coroutineFactory)
         {
-            AddListeners();
             _coroutineFactory = coroutineFactory;
             _coroutineFactory.StartCoroutine(() => SessionStartTimeout());
 		}
