@@ -1,7 +1,8 @@
 // Stand-in for the TabTale framework's publishing layer (TabTale.Publishing) and its PSDK plug-in
 // (TabTale.Plugins.PSDK): pop-up locations, interstitials, rewarded videos, banners and the
 // leaderboard score, as plain stand-ins that print what they are asked. A pop-up "shows" and is
-// closed on the next frame; a rewarded video counts as watched.
+// closed on the next frame, or fails to load while NetworkCheck.InternetAvailable is off (then it
+// answers Fail and never closes); a rewarded video counts as watched.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,6 +86,11 @@ namespace TabTale.Publishing
                 handler(new ModalHandle(), new PopupResult(result));
             }
 
+            if (result == PopupEndResult.Fail)
+            {
+                yield break;
+            }
+
             PsdkSingleton<PsdkLocationListnerService>.Instance.RaiseClosed(location.Name);
         }
     }
@@ -100,12 +106,18 @@ namespace TabTale.Publishing
 
         public void Show(ApplicationLocation location, bool immediate)
         {
-            Debug.Log("[ads] pop-up " + location.Name + " shown, then closed");
-            PopupShow.Run(coroutines, location, null, PopupEndResult.Close);
+            Show(location, null);
         }
 
         public void Show(ApplicationLocation location, PopupResultHandler handler)
         {
+            if (!NetworkCheck.InternetAvailable)
+            {
+                Debug.Log("[ads] pop-up " + location.Name + " failed to load: no connection");
+                PopupShow.Run(coroutines, location, handler, PopupEndResult.Fail);
+                return;
+            }
+
             Debug.Log("[ads] pop-up " + location.Name + " shown, then closed");
             PopupShow.Run(coroutines, location, handler, PopupEndResult.Close);
         }
