@@ -161,9 +161,10 @@ namespace Game.Tests
             game.Wait(0.6f);
             Press("settings");
             Press("sound");
+            Press("music");
             Assert.Equal(1f, MasterAudio.BusVolumes["Sounds"]);
-            Assert.True(Model<SettingsStateModel>().SoundOn());
-            Assert.False(Model<SettingsStateModel>().MusicOn());
+            Assert.Equal(1f, MasterAudio.PlaylistVolume);
+            Assert.True(Model<SettingsStateModel>().SoundOn() && Model<SettingsStateModel>().MusicOn());
         }
 
         [Fact]
