@@ -50,6 +50,10 @@ namespace Example
                     stats.progressStateModel.GetTopScore(), GameRuntimeData.instance.currentDifficultyLevel));
                 screen.AppendLine("track: " + string.Join(", ", GameManager.worldManager.activeTrackSegments.Select(s => s.name)));
                 screen.AppendLine("chasers: " + GameManager.npcBase.chaser.currentState);
+                Transform camera = Camera.main.transform;
+                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "camera: {0}{1}, at ({2:0.00}, {3:0.00}, {4:0.00}), pitch {5:0}",
+                    CameraController.currentState, CameraController.instance.currentShakeOffset == Vector3.zero ? "" : " shaking",
+                    camera.position.x, camera.position.y, camera.position.z, camera.eulerAngles.x));
             }
             else if (Application.loadedLevel == Scenes.StoreIndex && CharacterSelectSystem.Core != null)
             {
