@@ -84,7 +84,7 @@ namespace Game.Tests
             game.Tap();
             game.Wait(1f);
             Assert.True(GameManager.userInterface.mainMenuPanel.activeSelf);
-            Assert.Equal(0, PlayerController.state & PlayerStates.RUN);
+            Assert.False(Is(PlayerStates.RUN));
 
             game.Tap();
             Assert.False(GameManager.userInterface.mainMenuPanel.activeSelf);
@@ -105,6 +105,7 @@ namespace Game.Tests
             Assert.Equal(pause.activePosition.position, pause.slideElement.position);
             Assert.Contains("pause", game.VisibleButtons());
         }
+
         [Fact]
         public void ScoreFollowsTheDistanceAndASavedHighScoreIsCelebratedOnce()
         {

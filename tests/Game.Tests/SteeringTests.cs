@@ -48,8 +48,14 @@ namespace Game.Tests
             Assert.True(Is(PlayerStates.ROLL) && Is(PlayerStates.FALL) && !Is(PlayerStates.JUMP));
             Assert.True(WaitUntil(() => Is(PlayerStates.GROUND), 0.3f));
             Assert.True(Time.time - started < GameManager.playerConfig.defaultJumpDuration * 0.7f);
+
+            // At the edge a swipe only staggers, and the chasing girls catch the bear.
+            game.Execute(toward);
             Assert.Equal(side, Player.currentLane);
+            Assert.Equal(1, Printed("player-stumble"));
+            Assert.Equal(ChaserState.CATCH, GameManager.npcBase.chaser.currentState);
         }
+
         [Fact]
         public void CameraFollowsShakesOnAStumbleAndTakesTheDeathView()
         {
@@ -91,6 +97,7 @@ namespace Game.Tests
             Assert.True(Vector3.Dot(camera.forward, toBear.normalized) > 0.9998f);
             Assert.True(camera.position.z > held.z);
         }
+
         [Fact]
         public void SwipesDuringAMoveWaitForItsEnd()
         {

@@ -82,6 +82,7 @@ namespace Game.Tests
             Assert.Equal((Z - z) * multiplier, GameManager.gameStats.currentScore - score, 0.01);
             Assert.Equal(((int)GameManager.gameStats.currentScore).ToString(), GameManager.userInterface.HighScoreText.text);
         }
+
         [Fact]
         public void ReusedSegmentsSpawnTheirContentAfresh()
         {
