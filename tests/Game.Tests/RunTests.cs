@@ -24,34 +24,20 @@ namespace Game.Tests
         protected static bool Clear(TrackLane lane, float ahead)
         {
             Bounds path = new Bounds(new Vector3(WayPointGrid.GetLaneX(lane), 0.5f, Z + ahead / 2f), new Vector3(0.4f, 1f, ahead + 0.5f));
-            foreach (GameObject o in EngineHost.SceneObjects.Where(o => o.activeInHierarchy))
+            return !EngineHost.SceneObjects.Where(o => o.activeInHierarchy).Any(o =>
             {
-                WayPoint raised = o.GetComponent<WayPoint>();
                 Collider c = o.GetComponent<Collider>();
-                Bounds b;
-                if (raised != null && raised.transitionType != TransitionType.COMMON)
+                WayPoint point = o.GetComponent<WayPoint>();
+                if (point != null)
                 {
-                    b = new Bounds(new Vector3(o.transform.position.x, 0.5f, o.transform.position.z), Vector3.one * 0.01f);
+                    return point.transitionType != TransitionType.COMMON && path.Intersects(new Bounds(Vector3.Scale(o.transform.position, new Vector3(1f, 0f, 1f)) + Vector3.up * 0.5f, Vector3.one * 0.01f));
                 }
-                else if (c != null && c.enabled && (o.layer == Prefabs.ObstacleLayer || o.layer == Prefabs.PickupLayer)
-                    && o.GetComponent<ObstacleTrigger>() == null && o.GetComponent<Play3DSoundOnTrigger>() == null)
-                {
-                    b = c.bounds;
-                    if (o.GetComponentInParent<MovableObstacle>() != null)
-                    {
-                        b.size = new Vector3(3f, b.size.y, b.size.z);
-                    }
-                }
-                else
-                {
-                    continue;
-                }
-                if (path.Intersects(b))
-                {
-                    return false;
-                }
-            }
-            return true;
+                bool blocks = c != null && c.enabled && (o.layer == Prefabs.ObstacleLayer || o.layer == Prefabs.PickupLayer)
+                    && o.GetComponent<ObstacleTrigger>() == null && o.GetComponent<Play3DSoundOnTrigger>() == null;
+                Bounds b = blocks ? c.bounds : new Bounds();
+                b.size = o.GetComponentInParent<MovableObstacle>() != null ? new Vector3(3f, b.size.y, b.size.z) : b.size;
+                return blocks && path.Intersects(b);
+            });
         }
 
         /// <summary>The side lane that is free for that far ahead, and the swipes toward it and back.</summary>

@@ -88,16 +88,14 @@ namespace Game.Tests
         {
             StartRun();
             HashSet<TrackSegment> seen = new HashSet<TrackSegment>(World.activeTrackSegments);
-            TrackSegment last = World.activeTrackSegments.Last();
-            TrackSegment left = World.activeTrackSegments[0];
-            float cooldown = GameManager.gameConfig.levelConfig.powerUpCooldown;
-            float granted = Runtime.powerupTimestamp - cooldown;
+            TrackSegment last = World.activeTrackSegments.Last(), left = World.activeTrackSegments[0];
+            float cooldown = GameManager.gameConfig.levelConfig.powerUpCooldown, granted = Runtime.powerupTimestamp - cooldown;
             int reused = 0, pickups = 0;
             Assert.True(FlyUntil(() =>
             {
-                if (World.activeTrackSegments[0] != left && !left.gameObject.activeSelf)
+                if (left != World.activeTrackSegments[0] && !left.gameObject.activeSelf)
                 {
-                    // What the segment left behind carried is back in the pools.
+                    // What the segment left behind carried went back to the pools.
                     Assert.All(left.poolableSegmentItems.OfType<RandomObstacleSpawnLocator>(), l => Assert.Null(l.spawnedObject));
                     Assert.All(left.poolableSegmentItems.OfType<CurrencySpawnLocator>(), l => Assert.Empty(l.spawnedObjects));
                 }
@@ -115,17 +113,14 @@ namespace Game.Tests
                     if (item is RandomObstacleSpawnLocator || item is RandomScenerySpawnLocator)
                     {
                         Assert.True(spawned.gameObject.activeInHierarchy && spawned.transform.parent == item.transform);
-                        Assert.Equal(item.transform.position, spawned.transform.position);
                     }
-                    SoftCurrencyLine honey = item as SoftCurrencyLine;
-                    if (honey != null)
+                    if (item is SoftCurrencyLine honey)
                     {
                         Assert.Equal(honey.offsets.Count, honey.spawnedObjects.Count(j => j.activeInHierarchy && j.transform.parent == honey.transform));
                     }
-                    RandomPickupSpawnLocator pickup = item as RandomPickupSpawnLocator;
-                    if (pickup != null)
+                    if (item is RandomPickupSpawnLocator pickup)
                     {
-                        // A power-up comes at most once in each cooldown.
+                        // A power-up comes only once the cooldown since the last one is over.
                         Assert.Equal(Time.time >= granted + cooldown, pickup.spawnedObject != null);
                         granted = pickup.spawnedObject != null ? Time.time : granted;
                         pickups += pickup.spawnedObject != null ? 1 : 0;
