@@ -168,6 +168,7 @@ namespace Example
                     Name = "Chaser" + i,
                     ChaseTarget = Example.Build.Object("ChaseTarget" + i, player.transform, new Vector3(x, 0f, -0.6f)).transform,
                     ChaserAnimator = Example.Build.Object("Chaser" + i, null, new Vector3(x, 0f, 0.6f)).AddComponent<Animator>(),
+                    power = 3f,
                 });
             }
         }

@@ -49,7 +49,8 @@ namespace Example
                     (int)stats.currentScore, stats.currentSoftCurrencyCount, stats.matchStateModel.currencyStateModel.GetCurrencyAmount(Currency.hardCurrency),
                     stats.progressStateModel.GetTopScore(), GameRuntimeData.instance.currentDifficultyLevel));
                 screen.AppendLine("track: " + string.Join(", ", GameManager.worldManager.activeTrackSegments.Select(s => s.name)));
-                screen.AppendLine("chasers: " + GameManager.npcBase.chaser.currentState);
+                screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "chasers: {0}, {1:0.0} behind", GameManager.npcBase.chaser.currentState,
+                    position.z - GameManager.npcBase.chaser.Beechez[0].ChaserAnimator.transform.position.z));
                 Transform camera = Camera.main.transform;
                 screen.AppendLine(string.Format(CultureInfo.InvariantCulture, "camera: {0}{1}, at ({2:0.00}, {3:0.00}, {4:0.00}), pitch {5:0}",
                     CameraController.currentState, CameraController.instance.currentShakeOffset == Vector3.zero ? "" : " shaking",

@@ -244,7 +244,7 @@ public class TailCharacter : MonoBehaviour
             {
                 for( int i = 0 ; i < Beechez.Count ; i ++ )
                 {
-                    Beechez[i].MoveToward(Beechez[i].ChaseTarget.position - Vector3.forward * 1.2f, 0);
+                    Beechez[i].MoveToward(Beechez[i].ChaseTarget.position - Vector3.forward * 1.2f, readySpeed);
                     Debug.Log("Call ready state");
                 }
             }
