@@ -39,6 +39,7 @@ public class BouncyCastle : MergeableSegmentItem
 	public override void ResetAdapter ()
 	{
 		Deflate ();
+		pump.ResetAdapter ();
 	}
 
 	public void UpdateBouncyCastle ()

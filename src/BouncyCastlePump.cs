@@ -21,6 +21,7 @@ public class BouncyCastlePump : BasePickup
 	{
 		// Without an animator the pickup has no effect: no sound, no bounce and no inflation.
 		if (animator != null) {
+			used = true;
 			animator.SetTrigger ("Activate");	
 			MasterAudio.PlaySound ("jack_in_the_box",1f, null, 0);
             PlayerController.Bounce(bounceType);
@@ -31,6 +32,7 @@ public class BouncyCastlePump : BasePickup
 
 	public override void ResetAdapter ()
 	{
+		used = false;
 		if (animator != null) {
 			animator.SetTrigger ("Reset");
            
