@@ -98,6 +98,7 @@ public class Magnet : MonoBehaviour
 	{
 		GameManager.powerUps.magnetPowerupActive = false;
         HRPool.Free(magnet);
+        magnet = null;
 		// The field turns off only when both flags match, which after this line means both
 		// power-ups are inactive.
 		if ( GameManager.powerUps.magnetPowerupActive == GameManager.powerUps.doubleCurrencyPowerupActive )
@@ -110,6 +111,7 @@ public class Magnet : MonoBehaviour
 	{
 		GameManager.powerUps.doubleCurrencyPowerupActive = false;
         HRPool.Free(dbHoney);
+        dbHoney = null;
 		if ( GameManager.powerUps.magnetPowerupActive == GameManager.powerUps.doubleCurrencyPowerupActive )
 		{
 			magnetField.enabled = false;
