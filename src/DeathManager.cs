@@ -98,7 +98,6 @@ public class DeathManager : GameView
         {
             HRPool.Free(turnOffByEvent);
         }
-        EffectManager.effectManager.NewEffect("Revive", PlayerController.instance.playerCharacter.transform);
         MasterAudio.PlaySound("revive-activated");
         PlayerController.instance.playerCharacter.bearFlying = false;
         CameraController.Set(CameraState.FOLLOW);
