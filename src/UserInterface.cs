@@ -407,6 +407,7 @@ public class UserInterface : GameView
             Time.timeScale = 1.0f;
 
             HideRevivePanel();
+            GameManager.gameStats.EndMatch();
             OpenBustedPanel();
         }
         else
