@@ -7,6 +7,8 @@ namespace Example
         public static void Main(string[] args)
         {
             GameSession game = new GameSession(Console.Out);
+            // BEAR_RUNNER_NETWORK=off plays with the internet connection down.
+            TabTale.NetworkCheck.InternetAvailable = Environment.GetEnvironmentVariable("BEAR_RUNNER_NETWORK") != "off";
             game.Start();
             Console.WriteLine(GameSession.Help);
 
