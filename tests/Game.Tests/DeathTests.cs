@@ -79,9 +79,20 @@ namespace Game.Tests
             Assert.True(GameManager.gameStats.currentScore > score);
         }
 
+        /// <summary>
+        /// Closing the alert ends the run on the busted panel, which showed the last run's score
+        /// because the match was not ended.
+        /// </summary>
         [Fact]
         public void BuyingHeartsWhenShortAsksTheStoreOnlyOnlineAndAddsNoneUnpaid()
         {
+            DieAtTheBarrel();
+            for (int i = 0; i < 4; i++)
+            {
+                game.Execute("press speedup");
+            }
+            Assert.True(WaitUntil(() => game.Press("close") || game.Press("home"), 3f));
+
             DieAtTheBarrel();
             Assert.True(game.Press("revive"));
             Assert.Contains("[billing] purchase bearrun.pack_of_hearts $0.99: not paid", output.ToString());
@@ -94,6 +105,11 @@ namespace Game.Tests
             Assert.True(game.Press("revive"));
             Assert.Contains("alertTitle \"No Internet Connecton\"", game.Show());
             Assert.Single(output.ToString().Split('\n'), l => l.StartsWith("[billing] purchase"));
+
+            Assert.True(game.Press("ok"));
+            int score = (int)GameManager.gameStats.currentScore;
+            Assert.True(WaitUntil(() => Ui.scoreBusted.text == score.ToString(), 2f));
+            Assert.True(Ui.bustedPanel.activeSelf);
         }
 
         /// <summary>The death manager started a second revive effect that nothing freed.</summary>
