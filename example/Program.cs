@@ -6,16 +6,18 @@ namespace Example
     {
         public static void Main(string[] args)
         {
-            GameSession game = new GameSession(Console.Out);
+            CollapsingWriter output = new CollapsingWriter(Console.Out);
+            GameSession game = new GameSession(output);
             // BEAR_RUNNER_NETWORK=off plays with the internet connection down.
             TabTale.NetworkCheck.InternetAvailable = Environment.GetEnvironmentVariable("BEAR_RUNNER_NETWORK") != "off";
             game.Start();
-            Console.WriteLine(GameSession.Help);
+            output.WriteLine(GameSession.Help);
 
             string line;
             while (!game.Ended && (line = Console.ReadLine()) != null)
             {
                 game.Execute(line);
+                output.Flush();
             }
         }
     }
