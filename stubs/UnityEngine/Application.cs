@@ -68,18 +68,9 @@ namespace UnityEngine
 
     public static class Screen
     {
-        internal static int screenWidth = 1080;
-        internal static int screenHeight = 1920;
+        public static int width => 1080;
 
-        public static int width => screenWidth;
-
-        public static int height => screenHeight;
-
-        internal static void Reset()
-        {
-            screenWidth = 1080;
-            screenHeight = 1920;
-        }
+        public static int height => 1920;
     }
 
     public static class Resources

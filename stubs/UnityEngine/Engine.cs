@@ -902,7 +902,6 @@ namespace UnityEngine
             Physics.Reset();
             Camera.Reset();
             Input.Reset();
-            Screen.Reset();
             Random.InitState(0);
 
             editDepth = 0;

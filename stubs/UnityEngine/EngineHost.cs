@@ -28,13 +28,6 @@ namespace UnityEngine
             set { Application.persistentFolder = value; }
         }
 
-        /// <summary>The screen size in pixels that Screen.width and Screen.height report (default 1080 x 1920).</summary>
-        public static void SetScreenSize(int width, int height)
-        {
-            Screen.screenWidth = width;
-            Screen.screenHeight = height;
-        }
-
         /// <summary>
         /// A scene: its build runs in loading mode, where created objects get no message until
         /// the whole scene is built; then they get Awake and OnEnable, then OnLevelWasLoaded.
@@ -62,8 +55,6 @@ namespace UnityEngine
             }
         }
 
-        public static void Seed(int seed) => Random.InitState(seed);
-
         /// <summary>
         /// Forgets every object (they then compare equal to null), scene, prefab builder, input,
         /// time and engine setting. FrameStep, Log and PersistentDataPath stay as the host set them.
@@ -79,11 +70,6 @@ namespace UnityEngine
         /// <summary>A key pressed in the next frame.</summary>
         public static void PressKey(KeyCode key) => Input.PressKey(key);
 
-        /// <summary>A named button ("Jump", "Roll") pressed in the next frame.</summary>
-        public static void PressButton(string name) => Input.PressButton(name);
-
         public static void SendApplicationFocus(bool focus) => Engine.SendApplicationMessage("OnApplicationFocus", focus);
-
-        public static void SendApplicationPause(bool paused) => Engine.SendApplicationMessage("OnApplicationPause", paused);
     }
 }

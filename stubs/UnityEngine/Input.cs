@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Input as the host sets it for each frame - touches,
-// mouse, keys and named buttons - with Touch, TouchPhase and KeyCode.
+// mouse and keys - with Touch, TouchPhase and KeyCode.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -57,8 +57,6 @@ namespace UnityEngine
         private static bool mouseHeldBefore;
         private static HashSet<KeyCode> nextKeys = new HashSet<KeyCode>();
         private static HashSet<KeyCode> keysNow = new HashSet<KeyCode>();
-        private static HashSet<string> nextButtons = new HashSet<string>();
-        private static HashSet<string> buttonsNow = new HashSet<string>();
 
         /// <summary>When false, only the first touch is reported.</summary>
         public static bool multiTouchEnabled { get; set; } = true;
@@ -85,8 +83,8 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) => keysNow.Contains(key);
 
-        /// <summary>True in the frame the named button was pressed; unknown names are never pressed.</summary>
-        public static bool GetButtonDown(string buttonName) => buttonsNow.Contains(buttonName);
+        /// <summary>The host presses no named button ("Jump", "Roll"): it swipes instead.</summary>
+        public static bool GetButtonDown(string buttonName) => false;
 
         internal static void SetTouches(Touch[] touches) => nextTouches = touches ?? new Touch[0];
 
@@ -98,8 +96,6 @@ namespace UnityEngine
 
         internal static void PressKey(KeyCode key) => nextKeys.Add(key);
 
-        internal static void PressButton(string name) => nextButtons.Add(name);
-
         internal static void BeginFrame()
         {
             touchesNow = nextTouches ?? new Touch[0];
@@ -109,15 +105,12 @@ namespace UnityEngine
             mouseNow = nextMousePosition;
             keysNow = nextKeys;
             nextKeys = new HashSet<KeyCode>();
-            buttonsNow = nextButtons;
-            nextButtons = new HashSet<string>();
         }
 
         internal static void EndFrame()
         {
             touchesNow = new Touch[0];
             keysNow.Clear();
-            buttonsNow.Clear();
         }
 
         internal static void Reset()
@@ -131,8 +124,6 @@ namespace UnityEngine
             mouseHeldBefore = false;
             nextKeys = new HashSet<KeyCode>();
             keysNow = new HashSet<KeyCode>();
-            nextButtons = new HashSet<string>();
-            buttonsNow = new HashSet<string>();
             multiTouchEnabled = true;
         }
     }

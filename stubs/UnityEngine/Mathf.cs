@@ -74,7 +74,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>The engine's random generator (xorshift128), reseeded by EngineHost.Seed.</summary>
+    /// <summary>The engine's random generator (xorshift128), reseeded by EngineHost.Reset.</summary>
     public static class Random
     {
         private static uint s0, s1, s2, s3;
