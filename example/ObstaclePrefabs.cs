@@ -213,7 +213,7 @@ namespace Example
             }
             obstacle.SetupGroups();
 
-            Prefabs.SetLayer(root, Prefabs.ObstacleLayer);
+            Prefabs.SetLayer(root, Scenes.ObstacleLayer);
             return root;
         }
     }

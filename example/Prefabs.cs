@@ -12,10 +12,6 @@ namespace Example
     /// </summary>
     public static class Prefabs
     {
-        public const int ObstacleLayer = 9;
-        public const int MagnetLayer = 10;
-        public const int PickupLayer = 11;
-
         /// <summary>Effects that last while a state lasts; their owner frees them.</summary>
         public static readonly string[] LastingEffects =
         {
@@ -95,7 +91,7 @@ namespace Example
             Add(RampObstacleSpawnLocator.rampObstacleSpawnLocatorPath, () =>
             {
                 RampObstacleSpawnLocator locator = Build.Add<RampObstacleSpawnLocator>("RampObstacleSpawnLocator");
-                locator.gameObject.layer = ObstacleLayer;
+                locator.gameObject.layer = Scenes.ObstacleLayer;
                 return locator.gameObject;
             });
             foreach (string mesh in new[] { "Village01", "Village02", "Forest01", "Forest02", "V2FMesh", "F2VMesh" })
@@ -112,7 +108,7 @@ namespace Example
                 GameObject castle = Blank("CastleMesh");
                 castle.AddComponent<Animator>();
                 Blank("BouncyCastleModel", castle.transform);
-                SetLayer(castle, ObstacleLayer);
+                SetLayer(castle, Scenes.ObstacleLayer);
                 return castle;
             });
 
@@ -147,42 +143,23 @@ namespace Example
                 // Magnet.Awake turns the field a quarter about y: local x runs backwards along the
                 // track, so this box is 3 wide, 4 long and centred 1 ahead of the player.
                 Build.Box(field, new Vector3(4f, 1f, 3f), new Vector3(-1f, 0.5f, 0f));
-                field.layer = MagnetLayer;
+                field.layer = Scenes.MagnetLayer;
                 return field;
             });
         }
 
-        /// <summary>Three lanes of waypoints at z = 0, 4 and 8, linked as WayPointGrid.GenerateGrid links them.</summary>
+        /// <summary>
+        /// Three lanes of waypoints at z = 0, 4 and 8, laid by WayPointGrid.GenerateGrid for a
+        /// length of 8 (the transition segment sets their segment when it takes the grid).
+        /// </summary>
         private static GameObject BridgeGrid()
         {
             WayPointGrid grid = Build.Add<WayPointGrid>("BridgeWaypointGrid");
+            grid.trackSegment = Build.Add<TrackSegment>("BridgeLength");
+            grid.trackSegment.segmentLength = 8;
             grid.waypointsPerLane = 3;
-            List<WayPoint>[] lanes = { grid.leftLane, grid.middleLane, grid.rightLane };
-            for (int l = 0; l < lanes.Length; l++)
-            {
-                TrackLane lane = (TrackLane)(l - 1);
-                for (int i = 0; i < grid.waypointsPerLane; i++)
-                {
-                    WayPoint point = Build.Add<WayPoint>("WayPoint" + lane + i, grid.transform);
-                    point.transform.localPosition = new Vector3(WayPointGrid.GetLaneX(lane), 0f, 4f * i);
-                    point.lane = lane;
-                    if (i > 0)
-                    {
-                        WayPointGrid.ForwardConnectWaypoints(lanes[l][i - 1], point);
-                    }
-                    if (l > 0)
-                    {
-                        WayPointGrid.ConnectWaypointPair(lanes[l - 1][i], point, WPDirection.RIGHT);
-                        if (i > 0)
-                        {
-                            WayPointGrid.ConnectWaypointPair(lanes[l - 1][i - 1], point, WPDirection.FORWARD_RIGHT);
-                            WayPointGrid.ConnectWaypointPair(lanes[l][i - 1], lanes[l - 1][i], WPDirection.FORWARD_LEFT);
-                        }
-                    }
-                    lanes[l].Add(point);
-                }
-                grid.fullWaypointList.AddRange(lanes[l]);
-            }
+            grid.GenerateGrid();
+            UnityEngine.Object.DestroyImmediate(grid.trackSegment.gameObject);
             return grid.gameObject;
         }
 
@@ -212,7 +189,7 @@ namespace Example
                 Build.Box(pump, new Vector3(0.3f, 0.3f, 0.3f), new Vector3(0f, 0.15f, 0f));
                 Blank("PumpModel", pump.transform);
                 pump.tag = "Pickup";
-                pump.layer = PickupLayer;
+                pump.layer = Scenes.PickupLayer;
                 return pump;
             });
         }
@@ -229,7 +206,7 @@ namespace Example
                 pickup.pickupInteraction = Effects(sound, "PowerUpPickup", "Activate");
                 Build.Box(root, new Vector3(0.3f, 0.3f, 0.3f), new Vector3(0f, 0.2f, 0f));
                 root.tag = "Pickup";
-                SetLayer(root, PickupLayer);
+                SetLayer(root, Scenes.PickupLayer);
                 return root;
             });
         }

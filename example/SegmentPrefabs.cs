@@ -348,7 +348,7 @@ namespace Example
                 ramp.ladderTypes.Add(ObstacleType.OBSTACLE_LADDER);
                 ramp.hasLadder = true;
                 ramp.UpdateRamp();
-                Prefabs.SetLayer(ramp.gameObject, Prefabs.ObstacleLayer);
+                Prefabs.SetLayer(ramp.gameObject, Scenes.ObstacleLayer);
             }
 
             /// <summary>
@@ -366,7 +366,7 @@ namespace Example
                     new Vector3(0f, 0f, 0f), new Vector3(0f, 0.5f, 0.6f), new Vector3(0f, 0.5f, 1.6f), new Vector3(0f, 0f, 2.2f)
                 };
                 castle.UpdateBouncyCastle();
-                castle.gameObject.layer = Prefabs.ObstacleLayer;
+                castle.gameObject.layer = Scenes.ObstacleLayer;
             }
         }
     }

@@ -32,7 +32,7 @@ namespace Game.Tests
                 {
                     return point.transitionType != TransitionType.COMMON && path.Intersects(new Bounds(Vector3.Scale(o.transform.position, new Vector3(1f, 0f, 1f)) + Vector3.up * 0.5f, Vector3.one * 0.01f));
                 }
-                bool blocks = c != null && c.enabled && (o.layer == Prefabs.ObstacleLayer || o.layer == Prefabs.PickupLayer)
+                bool blocks = c != null && c.enabled && (o.layer == Scenes.ObstacleLayer || o.layer == Scenes.PickupLayer)
                     && o.GetComponent<ObstacleTrigger>() == null && o.GetComponent<Play3DSoundOnTrigger>() == null;
                 Bounds b = blocks ? c.bounds : new Bounds();
                 b.size = o.GetComponentInParent<MovableObstacle>() != null ? new Vector3(3f, b.size.y, b.size.z) : b.size;
