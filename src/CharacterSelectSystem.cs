@@ -93,7 +93,7 @@ public class CharacterSelectSystem : GameView
 
 	public void SetCurrentCharacterSelected(int index){
 		charIndex = index;
-		string fx = UnlockCharacterManager.Core.ListOfCharacters[index].ToString ();
+		string fx = UnlockCharacterManager.Core.ListOfCharacters[index].Name;
 		GameManager.gaevents.TimeSpentOnBear(fx, Time.time);
 	}
 		

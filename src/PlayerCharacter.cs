@@ -130,7 +130,7 @@ public class PlayerCharacter : MonoBehaviour, ICollisionListener, IComparer<Coll
 			return;
 		}
 
-        if(collisionInfo.obstacle == null) {
+        if(collisionInfo.obstacle == null || !collisionInfo.obstacle.gameObject.activeInHierarchy) {
 			return;
 		} else {
 			// The obstacle component is switched back on before resolving, so the later

@@ -64,5 +64,25 @@ namespace Game.Tests
             Assert.EndsWith("[sound] death_wood\n[sound] hit_wood\n", output.ToString().Replace("\r", ""));
             Assert.Equal(ChaserState.CATCH, GameManager.npcBase.chaser.currentState);
         }
+
+        /// <summary>
+        /// A hit that comes in the frame its obstacle goes back to the pool (as a rush's end sends
+        /// bounce obstacles back) is dropped; it used to throw every frame and stop the run.
+        /// </summary>
+        [Fact]
+        public void AHitOnAnObstacleSentBackToThePoolIsDropped()
+        {
+            StartRun();
+            ObstacleObject pig = Track.Obstacle(ObstacleType.OBSTACLE_PIG_01, TrackLane.LANE_MIDDLE, 3f);
+            PlayerCharacter character = PlayerController.instance.playerCharacter;
+            character.CollisionEnter(character.downCollider.collider, pig.collider, Direction.DOWN);
+            pig.locator.Deactivate();
+
+            float z = Track.Z;
+            game.Wait(0.5f);
+            Assert.DoesNotContain("Exception", output.ToString());
+            Assert.Empty(character.collisionInfoStack);
+            Assert.True(Track.Z > z + 0.5f);
+        }
     }
 }

@@ -58,6 +58,7 @@ namespace Game.Tests
             TapCharacter(-4);
             Assert.Equal(1, Store.currentCharacterIndex);
             Assert.Equal("Indy Bear", Panel.CharacterNameText.text);
+            Assert.Contains("[GA] design BearIndyselected in shop", output.ToString());
             Press("run");
             Assert.Equal("Level", Application.loadedLevelName);
             StartRun();
