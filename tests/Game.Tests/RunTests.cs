@@ -127,5 +127,22 @@ namespace Game.Tests
             Assert.False(label.NewScoreAchievedLabel.gameObject.activeSelf);
             Assert.True(label.CrownImage.gameObject.activeSelf);
         }
+
+        /// <summary>Chasers that fall back to READY close in for about a second, then wait.</summary>
+        [Fact]
+        public void ChasersCloseInForASecondWhenTheyFallBackToReady()
+        {
+            StartRun();
+            // The game's debug key Q starts the chickens' flight, which sends the chasers to READY.
+            EngineHost.PressKey(KeyCode.Q);
+            Assert.True(WaitUntil(() => GameManager.npcBase.chaser.currentState == ChaserState.READY, 1f));
+            Transform chaser = GameManager.npcBase.chaser.Beechez[0].ChaserAnimator.transform;
+            float z = chaser.position.z;
+            game.Wait(1.1f);
+            Assert.True(chaser.position.z > z + 0.2f);
+            z = chaser.position.z;
+            game.Wait(0.5f);
+            Assert.Equal(z, chaser.position.z);
+        }
     }
 }
