@@ -28,8 +28,9 @@ namespace Example
 
             BuildPlayerConfig();
             Example.Build.Add<PowerUps>("PowerUps");
-            Example.Build.Add<DeathManager>("DeathManager");
+            // GameStats starts first, so DeathManager's first revive report reads its heart price.
             Example.Build.Add<GameStats>("GameStats");
+            Example.Build.Add<DeathManager>("DeathManager");
             Example.Build.Add<TrackBuilder>("TrackBuilder");
             Example.Build.Add<PlayerInput>("PlayerInput");
             Example.Build.Add<GAevents>("GAevents");
@@ -99,9 +100,10 @@ namespace Example
         }
 
         /// <summary>
-        /// The player: the controller on the root, the character with its six detectors under one
-        /// "Colliders" group and a kinematic body, the run and rush models, the shadow, the chicken
-        /// effect and the sky line of honey the flight uses.
+        /// The player: the controller on the root, the character with its six detectors and its body
+        /// (the one collider on the Player layer) under one "Colliders" group and a kinematic body,
+        /// the run and rush models, the shadow, the chicken effect and the sky line of honey the
+        /// flight uses.
         /// </summary>
         private static PlayerController BuildPlayer()
         {
@@ -122,12 +124,17 @@ namespace Example
             character.TrownBearDestination = Example.Build.Object("ThrownBearDestination", character.transform).transform;
             character.colliders = Example.Build.Object("Colliders", character.transform).transform;
             character.forwardCollider = Detector(character, "Forward", Direction.FORWARD, new Vector3(0.2f, 0.3f, 0.05f), new Vector3(0f, 0.15f, 0.1f));
-            character.backwardCollider = Detector(character, "Backward", Direction.BACKWARDS, new Vector3(0.2f, 0.3f, 0.05f), new Vector3(0f, 0.15f, -0.1f));
+            // The backward detector reaches the centre, where the magnet brings the jars.
+            character.backwardCollider = Detector(character, "Backward", Direction.BACKWARDS, new Vector3(0.2f, 0.3f, 0.125f), new Vector3(0f, 0.15f, -0.0625f));
             character.leftCollider = Detector(character, "Left", Direction.LEFT, new Vector3(0.05f, 0.3f, 0.15f), new Vector3(-0.12f, 0.15f, 0f));
             character.rightCollider = Detector(character, "Right", Direction.RIGHT, new Vector3(0.05f, 0.3f, 0.15f), new Vector3(0.12f, 0.15f, 0f));
             character.downCollider = Detector(character, "Down", Direction.DOWN, new Vector3(0.18f, 0.05f, 0.15f), new Vector3(0f, 0f, 0f));
             character.rushPowerupCollider = Detector(character, "Rush", Direction.FORWARD, new Vector3(0.3f, 0.4f, 0.2f), new Vector3(0f, 0.2f, 0.1f));
             character.rushPowerupCollider.gameObject.SetActive(false);
+            GameObject body = Example.Build.Object("Body", character.colliders);
+            body.layer = Scenes.PlayerLayer;
+            body.tag = "Player";
+            Example.Build.Box(body, new Vector3(0.2f, 0.3f, 0.2f), new Vector3(0f, 0.15f, 0f));
 
             GameObject bear = Example.Build.Object("BearModel", character.transform);
             character.playerAnimator = bear.AddComponent<Animator>();
@@ -142,8 +149,7 @@ namespace Example
         private static CollisionDetector Detector(PlayerCharacter character, string name, Direction direction, Vector3 size, Vector3 center)
         {
             GameObject gameObject = Example.Build.Object(name, character.colliders);
-            gameObject.layer = Scenes.PlayerLayer;
-            gameObject.tag = "Player";
+            gameObject.layer = Scenes.DetectorLayer;
             Example.Build.Box(gameObject, size, center);
             CollisionDetector detector = gameObject.AddComponent<CollisionDetector>();
             detector.target = character;

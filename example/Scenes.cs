@@ -15,10 +15,13 @@ namespace Example
         public const int LevelIndex = 1;
         public const int StoreIndex = 2;
 
-        public const int PlayerLayer = 8;
+        /// <summary>The player's detectors: the layer that flight's clipping parts from the obstacles (9).</summary>
+        public const int DetectorLayer = 8;
         public const int ObstacleLayer = 9;
         public const int MagnetLayer = 10;
         public const int PickupLayer = 11;
+        /// <summary>"Player": only the player's body, which trips the obstacles' triggers.</summary>
+        public const int PlayerLayer = 12;
 
         /// <summary>The characters in the store, with the inspector price each row starts with.</summary>
         private static readonly string[] characterIds = { "BearGummy", "BearIndy", "BearChoco", "BearGirl", "BearPanda", "BearFlash", "BearPolar", "BearBumble" };

@@ -347,6 +347,8 @@ namespace Example
             {
                 ramp.ladderTypes.Add(ObstacleType.OBSTACLE_LADDER);
                 ramp.hasLadder = true;
+                // The box stays below the running surface, so leaving the ramp's end is no landing on it.
+                ramp.colliderHeightScale = 0.8f;
                 ramp.UpdateRamp();
                 Prefabs.SetLayer(ramp.gameObject, Scenes.ObstacleLayer);
             }

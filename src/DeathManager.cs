@@ -52,7 +52,8 @@ public class DeathManager : GameView
     public void Initialize()
     {
         this.shouldCooldown = false;
-        // The revive count and ad readiness are reset here, and again after every busted ending.
+        // The revive count and ad readiness are reset here, at every new run and after every
+        // busted ending.
         this.revivesLeft = GameManager.gameConfig.levelConfig.defaultReviveCount;
         this.videoReviveAvailable = GameApplication.Instance.RewardedAds.IsReady;
         this.analyticsVideoAvail = GameApplication.Instance.RewardedAds.IsReady;
@@ -152,7 +153,7 @@ public class DeathManager : GameView
 
     public void UpdateNextCharacterBanner()
     {
-        this.unlockedCharacters = UnlockCharacterManager.Core.GetUnlockedCharacters();
+        this.unlockedCharacters.AddRange(UnlockCharacterManager.Core.GetUnlockedCharacters());
 
         int pointsLeft = -1;
         var nextCharacter = UnlockCharacterManager.Core.GetNextToUnlockCharacter(out pointsLeft);
@@ -278,6 +279,8 @@ public class DeathManager : GameView
 
     public void RunOver()
     {
+        // Unlocks count this run before EndMatch adds it to the saved totals.
+        UpdateNextCharacterBanner();
         // With no revives left, the run ends after a fixed 1 s delay instead of the configured
         // run-over delay.
         if (this.revivesLeft == 0)
@@ -291,7 +294,6 @@ public class DeathManager : GameView
             GameManager.userInterface.InvokePanel("OpenRevivePanel", GameManager.gameConfig.levelConfig.runOverDuration);
         }
 
-        UpdateNextCharacterBanner();
         GameManager.playerInputs.inputsEnabled = false;
         GameManager.userInterface.pauseHudButton.SetActive(false);
         Magnet.instance.DisableField();

@@ -202,6 +202,7 @@ public class MainMenu : TabTale.GameView
 		GameManager.userInterface.HideRevivePanel();
 		GameManager.userInterface.bustedPanel.SetActive(false);
 		GameManager.deathManager.shouldCooldown = false;
+		GameManager.deathManager.Initialize();
 		GameManager.deathManager.UpdateNextCharacterBanner();
 		if(GameManager.bustedPanel != null)
 		{

@@ -1263,7 +1263,7 @@ public class PlayerController : MonoBehaviour
 
                 queuedVerticalCommands.Clear();
             }
-            else if (currentFallSpeed > 0f)
+            else if (currentFallSpeed > 0f && (_playerState & PlayerStates.FLY) != PlayerStates.FLY)
             {
                 queuedVerticalCommands.Clear();
                 queuedVerticalCommands.Add(PlayerCommand.JUMP);

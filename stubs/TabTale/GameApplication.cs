@@ -78,7 +78,8 @@ namespace TabTale
             PsdkSingleton<PsdkLocationListnerService>.Reset();
             PsdkSingleton<PsdkEventSystem>.Reset();
 
-            Context = new GameContext(GameDataFile.Load(), SaveFile.Load(SaveFilePath));
+            GameDataFile data = GameDataFile.Load();
+            Context = new GameContext(data, SaveFile.Load(SaveFilePath, data.Section("NewPlayerState")));
             ICoroutineFactory coroutines = new CoroutineFactory(this);
             Context.Bind(typeof(ICoroutineFactory), coroutines);
             Context.Bind(typeof(IRateUsService), typeof(RateUsService));

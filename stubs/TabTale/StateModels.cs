@@ -1,6 +1,7 @@
 // Stand-in for the TabTale framework: the state models that keep the player's data (currencies,
 // top score, progress, levels, inventory, settings) in one JSON file under
-// Application.persistentDataPath, read when the framework starts and written on every change.
+// Application.persistentDataPath, read when the framework starts and written on every change; a new
+// player starts from the "NewPlayerState" of the game's data file.
 using System.Collections.Generic;
 using System.IO;
 using LitJson;
@@ -77,12 +78,12 @@ namespace TabTale
         }
 
         /// <summary>
-        /// Reads the file, or starts from nothing when there is none yet.
+        /// Reads the file, or starts from the game data's state for a new player when there is none yet.
         /// </summary>
-        internal static SaveFile Load(string filePath)
+        internal static SaveFile Load(string filePath, JsonData newPlayerState)
         {
-            SaveData data = File.Exists(filePath) ? JsonMapper.ToObject<SaveData>(File.ReadAllText(filePath)) : new SaveData();
-            return new SaveFile(filePath, data);
+            string json = File.Exists(filePath) ? File.ReadAllText(filePath) : newPlayerState.ToJson();
+            return new SaveFile(filePath, JsonMapper.ToObject<SaveData>(json));
         }
 
         internal void Write()

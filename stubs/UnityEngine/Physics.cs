@@ -93,8 +93,8 @@ namespace UnityEngine
             { "Ignore Raycast", 2 },
             { "Water", 4 },
             { "UI", 5 },
-            { "Player", 8 },
-            { "Obstacle", 9 }
+            { "Obstacle", 9 },
+            { "Player", 12 }
         };
 
         private int m_Mask;
@@ -105,7 +105,7 @@ namespace UnityEngine
             set { m_Mask = value; }
         }
 
-        /// <summary>Unity's built-in layers, "Player" = 8 and "Obstacle" = 9; -1 for any other name.</summary>
+        /// <summary>Unity's built-in layers and the project's, "Obstacle" = 9 and "Player" = 12; -1 for any other name.</summary>
         public static int NameToLayer(string layerName)
         {
             int layer;
