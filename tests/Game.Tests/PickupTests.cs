@@ -6,9 +6,10 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Honey, hearts and power-ups on the first segment of the seeded track: VillageCastle, with six
-    /// jars in the left lane (z 1 to 2.7) before a barrel (z 4), seven in the right lane, and in the
-    /// middle the castle's pump (z 2) and castle (z 4 to 6.2); then VillageGranny from z 8.
+    /// Honey, hearts and power-ups on the first segment of the seeded track: VillagePigs, with six
+    /// jars in the left lane (z 0.5 to 2.2) before a barrel (z 4), nine in the right lane (z 2 to
+    /// 4.7) and a pig in the middle (z 2.5); then VillageStroll from z 6, with seven jars in the
+    /// middle (z 6.5 to 8.6) and a double-honey power-up (z 10.5).
     /// </summary>
     public class PickupTests : GameTest
     {
@@ -52,20 +53,31 @@ namespace Game.Tests
             StartRun();
             Track.Pickup(PickupType.PICKUP_MAGNET, TrackLane.LANE_MIDDLE, 0.4f);
             Assert.True(WaitUntil(() => Track.Z > 2f, 2f));
-            Assert.Equal(13, GameManager.gameStats.currentSoftCurrencyCount);
+            Assert.Equal(14, GameManager.gameStats.currentSoftCurrencyCount);
 
-            Track.Pickup(PickupType.PICKUP_DOUBLE_CURRENCY, TrackLane.LANE_MIDDLE, 7f);
-            Assert.True(WaitUntil(() => GameManager.powerUps.doubleCurrencyPowerupActive, 4f));
+            // A jar the magnet brings to the bear's centre is taken there; a heart taken is let go.
+            for (int i = 0; i < 8; i++)
+            {
+                GameObject jar = Track.Currency(CurrencyType.CURRENCY_SOFT, TrackLane.LANE_MIDDLE, Track.Z);
+                game.Wait(0.2f);
+                Assert.False(jar.activeSelf);
+            }
+            GameObject heart = Track.Currency(CurrencyType.CURRENCY_HARD, TrackLane.LANE_LEFT, Track.Z + 0.5f);
+            Assert.True(WaitUntil(() => !heart.activeSelf, 1f));
+            Assert.DoesNotContain(Magnet.instance.affectedCurrency, t => t == heart.transform);
+
+            // VillageStroll's double-honey power-up (z 10.5).
+            Assert.True(WaitUntil(() => GameManager.powerUps.doubleCurrencyPowerupActive, 3f));
             int honey = GameManager.gameStats.currentSoftCurrencyCount;
             float jars = GameManager.powerUps.softCurrencyCollected;
-            Assert.True(WaitUntil(() => Track.Z > 11.3f, 3f));
+            Assert.True(WaitUntil(() => Track.Z > 14.5f, 3f));
             Assert.Equal(2 * (GameManager.powerUps.softCurrencyCollected - jars), GameManager.gameStats.currentSoftCurrencyCount - honey);
             Assert.True(GameManager.gameStats.currentSoftCurrencyCount - honey >= 10);
             Assert.Equal(new[] { "Bear_DoubleHoney", "Bear_Magnet" }, Track.Effects().OrderBy(e => e));
 
             Assert.True(WaitUntil(() => !GameManager.powerUps.magnetPowerupActive, 3f));
             Assert.Equal(new[] { "Bear_DoubleHoney" }, Track.Effects());
-            Assert.True(WaitUntil(() => !GameManager.powerUps.doubleCurrencyPowerupActive, 4f));
+            Assert.True(WaitUntil(() => !GameManager.powerUps.doubleCurrencyPowerupActive, 6f));
             Assert.Empty(Track.Effects());
             Assert.False(Magnet.instance.magnetField.enabled);
         }
@@ -95,9 +107,19 @@ namespace Game.Tests
             Assert.Equal(PlayerStates.FLY | PlayerStates.CLIPPING, PlayerController.state & (PlayerStates.FLY | PlayerStates.CLIPPING));
             Assert.Equal(2.4f, GameRuntimeData.GetFinalCurrentSpeed(true), 3);
 
+            // A swipe up in flight is refused and nothing more: the lanes still change, and no
+            // jump follows the landing.
+            game.Execute("right");
+            Assert.True(WaitUntil(() => PlayerController.instance.currentLane == TrackLane.LANE_RIGHT, 0.5f));
+            game.Execute("up");
+            game.Execute("left");
+            Assert.True(WaitUntil(() => PlayerController.instance.currentLane == TrackLane.LANE_MIDDLE, 0.5f));
+
             Assert.True(WaitUntil(() => (PlayerController.state & PlayerStates.FLY) == 0, 9f));
             Assert.Equal(0, PlayerController.state & PlayerStates.CLIPPING);
             Assert.True(WaitUntil(() => Track.Height == 0f, 2f));
+            game.Wait(0.5f);
+            Assert.Empty(Track.Sounds(output, "player-jump-start"));
             Assert.InRange(GameManager.gameStats.currentSoftCurrencyCount, 10, 40);
             Assert.DoesNotContain("stumble", output.ToString());
             Assert.DoesNotContain("death", output.ToString());
@@ -106,6 +128,8 @@ namespace Game.Tests
         [Fact]
         public void BouncesThrowThePlayerUpByTheirType()
         {
+            // A castle segment first: its pump (z 2) before the castle (z 4 to 6.2).
+            Track.Lay("VillageCastle", "VillageStroll");
             StartRun();
             PlayerConfig config = GameManager.playerConfig;
             Assert.Equal(config.mushroomBounceHeight, Track.PeakOver(2f), 2);
@@ -116,9 +140,8 @@ namespace Game.Tests
             Track.Obstacle(ObstacleType.OBSTACLE_PIG_01, TrackLane.LANE_MIDDLE, 7.2f);
             Assert.Equal(config.pigBounceHeight, Track.PeakOver(1.5f), 2);
 
-            Assert.True(WaitUntil(() => Track.Z > 10.3f, 2f));
-            game.Execute("left");
             int honey = GameManager.gameStats.currentSoftCurrencyCount;
+            Track.Pickup(PickupType.PICKUP_SUPER_JUMP, TrackLane.LANE_MIDDLE, Track.Z + 0.5f);
             Assert.Equal(config.jackInTheBoxBounceHeight, Track.PeakOver(2f), 2);
             Assert.True(GameManager.gameStats.currentSoftCurrencyCount - honey >= 10);
         }
@@ -130,6 +153,8 @@ namespace Game.Tests
         [Fact]
         public void CastlePumpBouncesOncePerPassAndAgainWhenItsSegmentComesBack()
         {
+            // One castle in four, so the one left behind is the pool's only free castle.
+            Track.Lay("VillageCastle", "VillageStroll", "VillagePigs", "VillageStroll");
             StartRun();
             TrackSegment castle = PlayerController.currentTrackSegment;
             Assert.True(WaitUntil(() => PlayerController.currentTrackSegment != castle, 5f));
@@ -174,12 +199,30 @@ namespace Game.Tests
             return spot.spawnedObject;
         }
 
-        public static void Currency(CurrencyType type, TrackLane lane, float z, int count = 1, float step = 0f)
+        /// <summary>Puts currency on the track and gives the last one placed.</summary>
+        public static GameObject Currency(CurrencyType type, TrackLane lane, float z, int count = 1, float step = 0f)
         {
+            GameObject currency = null;
             for (int i = 0; i < count; i++)
             {
-                HRPool.ObtainCurrency(type).transform.position = new Vector3(WayPointGrid.GetLaneX(lane), 0.15f, z + i * step);
+                currency = HRPool.ObtainCurrency(type);
+                currency.transform.position = new Vector3(WayPointGrid.GetLaneX(lane), 0.15f, z + i * step);
             }
+            return currency;
+        }
+
+        /// <summary>
+        /// Lays the track again, as a new run does, from the world's test set: the village segments
+        /// named, in that order, over and over.
+        /// </summary>
+        public static void Lay(params string[] segments)
+        {
+            List<TrackSegment>[] levels = GameManager.trackBuilder.zoneDictionary[WorldManager.villageZone];
+            List<TrackSegment> all = levels.SelectMany(level => level).ToList();
+            levels[0] = segments.Select(name => all.First(segment => segment.name == name)).ToList();
+            GameManager.worldManager.reuseTestSet = true;
+            GameManager.worldManager.Initalize();
+            PlayerController.Initialize();
         }
 
         /// <summary>The effects the player carries, by prefab name.</summary>
