@@ -5,10 +5,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Obstacles of the seeded track: a barrel (soft, z 4) and a hurdle (hard, right lane, z 5.5) on
-    /// VillageCastle; on VillageGranny (from z 8) a maypole (hard, left lane, z 10) and the granny
-    /// (soft, right lane, z 12), who walks into the player's lane when it comes near; then a second
-    /// VillageCastle from z 14 with its barrel at z 18.
+    /// Obstacles put on the seeded track: its first segment, VillagePigs (to z 6), has a pig in the
+    /// middle lane (z 2.5) and a barrel in the left lane (z 4); VillageStroll follows with a barrel
+    /// in the left lane (z 8.5) and a double-honey power-up in the middle (z 10.5).
     /// </summary>
     public class ObstacleTests : GameTest
     {
@@ -16,9 +15,11 @@ namespace Game.Tests
         public void SoftHitsStaggerTheRunnerUntilTheChasersCatchIt()
         {
             StartRun();
-            MovableObstacle granny = GameManager.worldManager.activeTrackSegments[1].GetComponentInChildren<MovableObstacle>();
-            Assert.True(WaitUntil(() => granny.isTriggered, 5f));
-            Assert.InRange(Track.Z, 8.5f, 9f);
+            Assert.True(WaitUntil(() => Track.Z > 6.2f, 4f));
+            // The granny comes out once as the bear passes, walks into its lane and stops there.
+            MovableObstacle granny = (MovableObstacle)Track.Obstacle(ObstacleType.OBSTACLE_GRANNY, TrackLane.LANE_RIGHT, 11.5f);
+            Assert.True(WaitUntil(() => granny.isTriggered, 2f));
+            Assert.InRange(Track.Z, 8.2f, 8.6f);
             Assert.True(WaitUntil(() => !granny.isTriggered, 1f));
             Assert.Equal(0f, granny.transform.position.x, 1);
             Assert.True(WaitUntil(() => GameManager.npcBase.chaser.currentState == ChaserState.READY, 1f));
@@ -26,13 +27,16 @@ namespace Game.Tests
             Assert.True(WaitUntil(() => GameManager.npcBase.chaser.currentState == ChaserState.CHASE, 2f));
             Assert.Contains("[sound] bump_villager", output.ToString());
             Assert.NotEqual(0, PlayerController.state & PlayerStates.RUN);
+            Assert.Single(Track.Sounds(output, "granny_hey"));
 
-            Assert.True(WaitUntil(() => Track.Z > 14.2f, 2f));
-            game.Execute("left");
+            // One already in the bear's lane stays in it, and the next stagger is caught.
+            Assert.True(WaitUntil(() => Track.Z > 12.2f, 2f));
+            granny = (MovableObstacle)Track.Obstacle(ObstacleType.OBSTACLE_GRANNY, TrackLane.LANE_MIDDLE, 17f);
             Assert.True(WaitUntil(() => (PlayerController.state & PlayerStates.RUN) == 0, 3f));
             Assert.Equal(ChaserState.CATCH, GameManager.npcBase.chaser.currentState);
-            Assert.InRange(Track.Z, 17.5f, 18f);
-            Assert.Contains("[sound] bump_wood", output.ToString());
+            Assert.InRange(Track.Z, 16.5f, 17f);
+            Assert.Equal(0f, granny.transform.position.x, 1);
+            Assert.Equal(2, Track.Sounds(output, "granny_hey").Count());
             Assert.True(WaitUntil(() => GameManager.userInterface.isInRevive, 2f));
         }
 
@@ -40,6 +44,7 @@ namespace Game.Tests
         public void HardObstaclesKillHeadOnBumpFromTheSideAndBounceFromAbove()
         {
             StartRun();
+            Track.Obstacle(ObstacleType.OBSTACLE_HURDLE, TrackLane.LANE_RIGHT, 5.5f);
             game.Execute("right");
             Assert.True(WaitUntil(() => Track.Z > 4.6f, 3f));
             game.Execute("up");
@@ -47,22 +52,42 @@ namespace Game.Tests
             Assert.True(Track.PeakOver(0.5f) > 0.6f);
             Assert.NotEqual(0, PlayerController.state & PlayerStates.RUN);
 
+            // Once the chasers hold back, so the bump is not caught.
             Restart();
             StartRun();
-            Assert.True(WaitUntil(() => Track.Z > 9.8f, 6f));
-            game.Execute("left");
+            Assert.True(WaitUntil(() => GameManager.npcBase.chaser.currentState == ChaserState.READY, 6f));
+            float z = Track.Z + 1f;
+            Track.Obstacle(ObstacleType.OBSTACLE_MAYPOLE, TrackLane.LANE_RIGHT, z);
+            Assert.True(WaitUntil(() => Track.Z > z - 0.2f, 1f));
+            game.Execute("right");
             game.Wait(0.2f);
             Assert.Single(Track.Sounds(output, "bump_wood"));
             Assert.Equal(TrackLane.LANE_MIDDLE, PlayerController.instance.currentLane);
             Assert.Equal(0f, PlayerController.instance.transform.position.x, 2);
 
+            // Thin ones too: a hurdle met head-on kills.
             Restart();
             StartRun();
-            Assert.True(WaitUntil(() => Track.Z > 7.4f, 5f));
-            game.Execute("left");
-            Assert.True(WaitUntil(() => (PlayerController.state & PlayerStates.RUN) == 0, 2f));
+            Track.Obstacle(ObstacleType.OBSTACLE_HURDLE, TrackLane.LANE_RIGHT, 5.5f);
+            game.Execute("right");
+            Assert.True(WaitUntil(() => (PlayerController.state & PlayerStates.RUN) == 0, 3f));
             Assert.EndsWith("[sound] death_wood\n[sound] hit_wood\n", output.ToString().Replace("\r", ""));
             Assert.Equal(ChaserState.CATCH, GameManager.npcBase.chaser.currentState);
+        }
+
+        /// <summary>Leaving a ramp's end was taken for a landing on it, which bumps.</summary>
+        [Fact]
+        public void RampsAreRunUpAndLeftAtNoCost()
+        {
+            // The stand ramp is in the middle lane from z 2 to 4.25, 0.6 high.
+            Track.Lay("VillageStandRamp");
+            StartRun();
+            Assert.True(WaitUntil(() => Track.Height > 0.55f, 2f));
+            Assert.True(WaitUntil(() => Track.Z > 5f && (PlayerController.state & PlayerStates.GROUND) != 0, 2f));
+            Assert.Equal(0f, Track.Height);
+            Assert.NotEqual(0, PlayerController.state & PlayerStates.RUN);
+            Assert.Empty(Track.Sounds(output, "obstacle-bump"));
+            Assert.DoesNotContain("player-stumble", output.ToString());
         }
 
         /// <summary>

@@ -252,6 +252,7 @@ namespace Game.Tests
         {
             T spot = new GameObject(typeof(T).Name).AddComponent<T>();
             spot.trackSegment = PlayerController.currentTrackSegment;
+            spot.lane = lane;
             spot.transform.SetParent(spot.trackSegment.transform);
             spot.transform.position = new Vector3(WayPointGrid.GetLaneX(lane), 0f, z);
             return spot;
