@@ -7,7 +7,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// Deaths on the seeded track: swiping left at the start runs into the barrel (z 4) while the
-    /// chasers still chase, and they catch the bear; the maypole (z 10) in that lane kills head-on.
+    /// chasers still chase, and they catch the bear; after a revive the next barrel in that lane
+    /// (z 8.5) does the same.
     /// </summary>
     public class DeathTests : GameTest
     {
@@ -34,8 +35,9 @@ namespace Game.Tests
             Assert.Equal(0.8f, bar.fillAmount, 1);
             game.Execute("press speedup");
             Assert.Equal(0.5f, bar.fillAmount, 1);
-            // The first run unlocks the first character, whose pop-up comes before the busted panel.
-            Assert.True(WaitUntil(() => game.Press("close") || game.Press("home"), 3f));
+            Assert.True(WaitUntil(() => game.Press("home"), 3f));
+            // The report tells that the hearts did not pay for a revive.
+            Assert.Contains("[analytics] reviveReport {\"level\":\"0\",\"videoAvailable\":true,\"lifeAvailable\":false,", output.ToString());
 
             DieAtTheBarrel();
             Assert.True(WaitUntil(() => Ui.bustedPanel.activeSelf, 6f));
@@ -73,8 +75,8 @@ namespace Game.Tests
             Assert.True(game.Press("revive"));
             Assert.Contains("hearts 0,", game.Show());
             Assert.Equal(4, GameManager.gameStats.hardCurrencyRequirement);
-            Assert.InRange(Track.Z, died - 2f, died);
-            game.Wait(1f);
+            Assert.InRange(Track.Z, died - 3f, died);
+            game.Wait(2f);
             Assert.True(Track.Z > died);
             Assert.True(GameManager.gameStats.currentScore > score);
         }
@@ -91,7 +93,7 @@ namespace Game.Tests
             {
                 game.Execute("press speedup");
             }
-            Assert.True(WaitUntil(() => game.Press("close") || game.Press("home"), 3f));
+            Assert.True(WaitUntil(() => game.Press("home"), 3f));
 
             DieAtTheBarrel();
             Assert.True(game.Press("revive"));

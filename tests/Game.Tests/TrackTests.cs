@@ -32,6 +32,7 @@ namespace Game.Tests
         public void TrackKeepsComingAndChangesZone()
         {
             StartRun();
+            Assert.All(World.activeTrackSegments, s => Assert.Equal(0, s.difficultyLevel));
             TrackSegment first = World.activeTrackSegments[0];
             int shifts = 0;
             float startSpeed = Runtime.currentSpeed, levelUp = Time.time + GameManager.gameConfig.levelConfig.levelUpTime;
@@ -81,6 +82,11 @@ namespace Game.Tests
             float multiplier = 1f + GameManager.gameConfig.levelConfig.multiplierLevelIncrement * Runtime.currentDifficultyLevel;
             Assert.Equal((Z - z) * multiplier, GameManager.gameStats.currentScore - score, 0.01);
             Assert.Equal(((int)GameManager.gameStats.currentScore).ToString(), GameManager.userInterface.HighScoreText.text);
+
+            // A new run's track is laid at the first level again.
+            Assert.True(game.Press("pause"));
+            Assert.True(game.Press("restart"));
+            Assert.All(World.activeTrackSegments, s => Assert.Equal(0, s.difficultyLevel));
         }
 
         [Fact]
@@ -126,9 +132,8 @@ namespace Game.Tests
                         pickups += pickup.spawnedObject != null ? 1 : 0;
                     }
                 }
-                return reused >= 3;
+                return reused >= 3 && pickups >= 2;
             }, 60f));
-            Assert.True(pickups >= 2);
         }
     }
 }
