@@ -38,7 +38,7 @@ namespace Game.Tests
         {
             game.Execute("left");
             game.Execute("left");
-            Assert.True(WaitUntil(() => OnScreen("speedup"), 3f));
+            Assert.True(WaitUntil(() => GameManager.userInterface.isInRevive && OnScreen("speedup"), 3f));
         }
 
         /// <summary>Speeds the revive time away: the busted panel, or the unlocked pop-up first.</summary>
@@ -113,8 +113,9 @@ namespace Game.Tests
         [Fact]
         public void RestartStartsANewRunAtOnceAndHomeGoesBackToTapToStart()
         {
-            Own("BearGummy");
             StartRun();
+            DieToTheRevivePanel();
+            Press("video");
             Assert.True(WaitUntil(() => OnScreen("pause"), 2f));
             game.Wait(0.5f);
             Press("pause");
@@ -126,7 +127,10 @@ namespace Game.Tests
             Assert.Equal(0f, GameManager.worldManager.activeTrackSegments[0].transform.position.z);
             Assert.True(GameManager.gameStats.currentScore < 0.1f);
 
+            // The new run has its own revives, the video's among them.
             DieToTheRevivePanel();
+            Assert.True(OnScreen("video"));
+            Assert.Equal(GameManager.gameConfig.levelConfig.defaultReviveCount, GameManager.deathManager.revivesLeft);
             GiveUpTheRevive();
             Press("restart");
             Assert.NotEqual(0, PlayerController.state & PlayerStates.RUN);

@@ -22,7 +22,6 @@ namespace Game.Tests
         [Fact]
         public void RunEarningsAreKeptAndStillThereAfterARestart()
         {
-            Own("BearGummy");
             RunAndDie();
             int firstScore = runScore, firstHoney = runHoney;
             Assert.True(firstScore > 0);
@@ -40,6 +39,10 @@ namespace Game.Tests
             Assert.Equal(firstHoney + runHoney, Model<CurrencyStateModel>().GetCurrencyAmount(Currency.softCurrency));
         }
 
+        /// <summary>
+        /// A new save owns the bear it starts with; one unlocked at a death that is revived is
+        /// still announced when the run ends.
+        /// </summary>
         [Fact]
         public void ReachedPricesUnlockWithThePopUpFirstAndUseNowRunsWithTheCharacter()
         {
@@ -50,11 +53,12 @@ namespace Game.Tests
             Assert.True(GameManager.userInterface.BanerToUnlock.activeInHierarchy);
             Assert.Equal("honey", GameManager.userInterface.NextCharBannerText.text);
             Assert.Equal((800 - honey).ToString(), GameManager.userInterface.NextCharBannerPointsNumber.text);
+            Press("video");
+            DieToTheRevivePanel();
+            honey = GameManager.gameStats.currentSoftCurrencyCount;
             GiveUpTheRevive();
 
             Assert.False(GameManager.userInterface.bustedPanel.activeSelf);
-            Assert.Equal("Gummy Bear", GameManager.userInterface.PopUpCharacterName.text);
-            Press("next");
             Assert.Equal("Indy Bear", GameManager.userInterface.PopUpCharacterName.text);
             Press("usenow");
             StartRun();
@@ -67,7 +71,6 @@ namespace Game.Tests
         [Fact]
         public void NextCharacterBannerCountsTheStoredTotalScoreInPoints()
         {
-            Own("BearGummy");
             Model<MatchStateModel>().IncreaseProgress(GameProgress.TOTAL_SCORE, 1990);
             StartRun();
             DieToTheRevivePanel();
@@ -75,18 +78,29 @@ namespace Game.Tests
             Assert.Equal((10 - (int)GameManager.gameStats.currentScore).ToString(), GameManager.userInterface.NextCharBannerPointsNumber.text);
         }
 
+        /// <summary>
+        /// The last death of a run (no revives left) counted the run twice: once added to the saved
+        /// honey, once more as this run's.
+        /// </summary>
         [Fact]
-        public void HoneyUnlocksSpendFromWhatIsLeftAfterEarlierOnes()
+        public void HoneyUnlocksSpendFromWhatIsLeftAfterEarlierOnesAndCountTheRunOnce()
         {
-            Own("BearGummy");
             Model<MatchStateModel>().IncreaseCurrencyEarned(Currency.softCurrency, 900);
+            Model<MatchStateModel>().IncreaseCurrencyEarned(Currency.hardCurrency, 3);
             StartRun();
             DieToTheRevivePanel();
-            int honey = GameManager.gameStats.currentSoftCurrencyCount;
-            GiveUpTheRevive();
+            Press("revive");
+            DieToTheRevivePanel();
+            Press("revive");
+            // Indy spent 300; this run's honey brings the rest one short of Choco's 800.
+            CurrencyStateModel currency = Model<CurrencyStateModel>();
+            Assert.Equal(600, currency.GetCurrencyAmount(Currency.softCurrency));
+            Model<MatchStateModel>().IncreaseCurrencyEarned(Currency.softCurrency, 199 - GameManager.gameStats.currentSoftCurrencyCount);
+            game.Execute("left");
+            Assert.True(WaitUntil(() => OnScreen("close"), 4f));
             Assert.Equal("Indy Bear", GameManager.userInterface.PopUpCharacterName.text);
             Assert.Null(Model<InventoryStateModel>().GetItem("BearChoco"));
-            Assert.Equal(600 + honey, Model<CurrencyStateModel>().GetCurrencyAmount(Currency.softCurrency));
+            Assert.Equal(799, currency.GetCurrencyAmount(Currency.softCurrency));
         }
     }
 }

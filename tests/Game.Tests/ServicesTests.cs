@@ -97,7 +97,6 @@ namespace Game.Tests
         [Fact]
         public void InterstitialComesBeforeTheBustedPanelOnlyAfterEnoughRunsAndTime()
         {
-            Own("BearGummy");
             StartRun();
             for (int run = 1; run <= 4; run++)
             {

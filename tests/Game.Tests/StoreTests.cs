@@ -34,7 +34,6 @@ namespace Game.Tests
         [Fact]
         public void CarouselShowsEachCharactersPanelAndRunsWithAnOwnedOne()
         {
-            Model<InventoryStateModel>().SetQuantity("BearGummy", 1);
             Own("BearIndy");
             EnterStore();
             Press("back");
