@@ -61,7 +61,8 @@ public class WorldManager : MonoBehaviour
         activeTrackSegments.Clear();
 
         currentZone = villageZone;
-        // Every run's first track is laid at difficulty 0, before GameRuntimeData.Initialize resets it.
+        // Every run's first track is laid at difficulty 0; GameRuntimeData.Initialize resets it only
+        // after the track is laid.
         GameRuntimeData.instance.currentDifficultyLevel = 0;
         insertTransitionSegment = false;
         testSetIndex = 0;

@@ -105,7 +105,10 @@ namespace UnityEngine
             set { m_Mask = value; }
         }
 
-        /// <summary>Unity's built-in layers and the project's, "Obstacle" = 9 and "Player" = 12; -1 for any other name.</summary>
+        /// <summary>
+        /// Unity's built-in layers and the project's, "Obstacle" = 9 and "Player" = 12; -1 for any
+        /// other name.
+        /// </summary>
         public static int NameToLayer(string layerName)
         {
             int layer;
