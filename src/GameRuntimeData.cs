@@ -55,6 +55,7 @@ public class GameRuntimeData : MonoBehaviour
 		ResetSpeedModifications();
 		// Difficulty starts at zero here, not at the field's default of one.
 		instance.currentDifficultyLevel = 0;
+		instance.curentLevelTime = instance.currentSpeedUpTime = 0;
 
 		instance.ResetetZoneTimer ();
 		instance.powerupTimestamp = Time.time + GameManager.gameConfig.levelConfig.powerUpCooldown;

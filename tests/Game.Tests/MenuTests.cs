@@ -114,6 +114,8 @@ namespace Game.Tests
         public void RestartStartsANewRunAtOnceAndHomeGoesBackToTapToStart()
         {
             StartRun();
+            // The first run ends between two level-ups and between two speed-ups.
+            game.Wait(25.5f);
             DieToTheRevivePanel();
             Press("video");
             Assert.True(WaitUntil(() => OnScreen("pause"), 2f));
@@ -126,6 +128,10 @@ namespace Game.Tests
             Assert.True(Z < 0.1f);
             Assert.Equal(0f, GameManager.worldManager.activeTrackSegments[0].transform.position.z);
             Assert.True(GameManager.gameStats.currentScore < 0.1f);
+            // The new run levels up and speeds up on its own schedule.
+            game.Wait(3f);
+            Assert.Equal(0, GameRuntimeData.instance.currentDifficultyLevel);
+            Assert.Equal(GameManager.gameConfig.levelConfig.startSpeed, GameRuntimeData.instance.currentSpeed);
 
             // The new run has its own revives, the video's among them.
             DieToTheRevivePanel();
