@@ -156,7 +156,6 @@ public class GameRuntimeData : MonoBehaviour
 				
 				if (targetSpeed > GameManager.gameConfig.levelConfig.maxSpeed)
 				{
-					currentSpeed = GameManager.gameConfig.levelConfig.maxSpeed;
 					targetSpeed = GameManager.gameConfig.levelConfig.maxSpeed;
 				}
 			}

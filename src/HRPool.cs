@@ -379,7 +379,8 @@ public class HRPool : MonoBehaviour
 				throw new System.ArgumentOutOfRangeException();
 			}
 			// Detached and deactivated before the cap check, so this applies even when the object
-			// is then destroyed.
+			// is then destroyed. The magnet lets it go, so it is not pulled once reused.
+			Magnet.instance.affectedCurrency.Remove(freeObject.transform);
 			freeObject.transform.parent = null;
 			freeObject.SetActive(false);
 			

@@ -48,7 +48,7 @@ public class Magnet : MonoBehaviour
 		}
 		if ( GameManager.powerUps.magnetPowerupActive )
 		{
-			// Entries are never removed here, so pulled transforms stay in the list.
+			// Entries leave the list when the currency goes back to the pool.
 			affectedCurrency.Add( other.transform );
 			GameManager.gaevents.MagnetPoweUpIncrease();
 		}

@@ -62,19 +62,19 @@ public class PlayerCharacter : MonoBehaviour, ICollisionListener, IComparer<Coll
 			// backwards, and the rest stay tied.
 			if((PlayerController.state & PlayerState.LEFT) == PlayerState.LEFT) {// going left
 				if(left.direction == Direction.FORWARD && ResovleByBoundsThreshold(left, Direction.LEFT, GameManager.gameConfig.levelConfig.collisionBorderThreshold)) {
-					return -1;// forward over left once over the threshold normalized
+					return right.direction == Direction.FORWARD && ResovleByBoundsThreshold(right, Direction.LEFT, GameManager.gameConfig.levelConfig.collisionBorderThreshold) ? 0 : -1;// forward over left once over the threshold normalized
 				}
 				if(right.direction == Direction.FORWARD && ResovleByBoundsThreshold(right, Direction.LEFT, GameManager.gameConfig.levelConfig.collisionBorderThreshold)) {
 					return 1;// forward over left once over the threshold normalized
 				}
 				if(left.direction == Direction.LEFT) {
-					return -1;// Left over backwards and forward if was not over threshold
+					return right.direction == Direction.LEFT ? 0 : -1;// Left over backwards and forward if was not over threshold
 				}
 				if(right.direction == Direction.LEFT) {
 					return 1;
 				}
 				if(left.direction == Direction.BACKWARDS) {
-					return -1;// backwards after forward
+					return right.direction == Direction.BACKWARDS ? 0 : -1;// backwards after forward
 				}
 				if(right.direction == Direction.BACKWARDS) {
                     return 1;
@@ -82,19 +82,19 @@ public class PlayerCharacter : MonoBehaviour, ICollisionListener, IComparer<Coll
 				return 0;
 			} else if((PlayerController.state & PlayerState.RIGHT) == PlayerState.RIGHT) {// going right
 				if(right.direction == Direction.FORWARD && ResovleByBoundsThreshold(right, Direction.RIGHT, GameManager.gameConfig.levelConfig.collisionBorderThreshold)) {
-				    return 1;// forward over right once over the threshold normalized
+				    return left.direction == Direction.FORWARD && ResovleByBoundsThreshold(left, Direction.RIGHT, GameManager.gameConfig.levelConfig.collisionBorderThreshold) ? 0 : 1;// forward over right once over the threshold normalized
 				}
                 if(left.direction == Direction.FORWARD && ResovleByBoundsThreshold(left, Direction.RIGHT, GameManager.gameConfig.levelConfig.collisionBorderThreshold)) {
                     return -1;// forward over right once over the threshold normalized
                 }
 				if(left.direction == Direction.RIGHT) {
-					return -1;// Right over backwards and forward if was not over threshold
+					return right.direction == Direction.RIGHT ? 0 : -1;// Right over backwards and forward if was not over threshold
 				}
 				if(right.direction == Direction.RIGHT) {
 					return 1;
 				}
 				if(left.direction == Direction.BACKWARDS) {
-					return -1;// backwards after forward
+					return right.direction == Direction.BACKWARDS ? 0 : -1;// backwards after forward
 				}
 				if(right.direction == Direction.BACKWARDS) {
                     return 1;

@@ -309,9 +309,9 @@ public class PlayerController : MonoBehaviour
         switch (directionState)
         {
             case WaypointDirectionState.COMMON_TO_RAMP:
-                // Entering a ramp whose next waypoint is above the player starts a fall, which
-                // lets FallState snap down to the ramp height.
-                if (targetWP.transform.position[1] > transform.position[1])
+                // Entering a ramp whose next waypoint is below the player starts a fall, which
+                // lets FallState take the player down to the ramp height.
+                if (targetWP.transform.position[1] < transform.position[1])
                 {
                     FallEnter();
                 }
@@ -640,6 +640,7 @@ public class PlayerController : MonoBehaviour
                     GameRuntimeData.ModifySpeed(GameManager.gameConfig.levelConfig.rushPowerupSpeedMultiplier,
                     GameManager.gameConfig.levelConfig.rushPowerupSpeedOffset);
                     EffectManager.effectManager.NewEffect("BearHoneyRushMetamorfozis", instance.playerCharacter.transform);
+                    HRPool.Free(rushStateEffect);
                     rushStateEffect = EffectManager.effectManager.NewEffect("BearHoneyRush", instance.playerCharacter.transform);
             
                     GameManager.npcBase.chaser.SetState(ChaserState.READY);
@@ -714,6 +715,9 @@ public class PlayerController : MonoBehaviour
                 HRPool.Free(rushStateEffect);
                 rushStateEffect = null;
             }
+            HRPool.Free(exitRushEffect);
+            exitRushEffect = null;
+            rushEndEffectTrue = false;
 
             shadowBlob.orthographicSize = 0.075f;
 

@@ -135,9 +135,9 @@ public class TailCharacter : MonoBehaviour
 
         /// <summary>
         /// Each call moves the pursuers one step closer: INTRO goes to READY, READY goes to CHASE,
-        /// and a call during CHASE catches the player. During CATCH the state stays the same, but
-        /// the sound still plays. When close-in is disabled in the level config, nothing happens at
-        /// all.
+        /// and a call during CHASE catches the player. During CATCH and CINEMATIC the state stays
+        /// the same, but the sound still plays. When close-in is disabled in the level config,
+        /// nothing happens at all.
         /// </summary>
         public void MoveCloser()
         {
@@ -155,6 +155,7 @@ public class TailCharacter : MonoBehaviour
                         CatchOnDeath();
                         break;
                     case ChaserState.CATCH:
+                    case ChaserState.CINEMATIC:
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -11,7 +11,7 @@ namespace Game.Tests
     /// 4.7) and a pig in the middle (z 2.5); then VillageStroll from z 6, with seven jars in the
     /// middle (z 6.5 to 8.6) and a double-honey power-up (z 10.5).
     /// </summary>
-    public class PickupTests : GameTest
+    public class PickupTests : MenuGameTest
     {
         [Fact]
         public void HoneyAndHeartsAddToTheRunOnTheHud()
@@ -45,6 +45,22 @@ namespace Game.Tests
             Assert.NotEqual(0, PlayerController.state & PlayerStates.RUN);
             Assert.Equal(2f, GameRuntimeData.GetFinalCurrentSpeed(true));
             Assert.Equal(0f, GameManager.userInterface.honeyRushFillBar.fillAmount);
+        }
+
+        /// <summary>A restart in a rush's last moments kept its end effect, and no later rush showed one.</summary>
+        [Fact]
+        public void ARushCutShortByARestartLeavesTheNextRushItsEndEffect()
+        {
+            StartRun();
+            for (int run = 0; run < 2; run++)
+            {
+                // As a full honey bar starts it.
+                PlayerController.Command(PlayerCommand.RUSH_START);
+                Assert.True(WaitUntil(() => Track.Effects().Contains("Rush_End"), 5f));
+                Press("pause");
+                Press("restart");
+                Assert.DoesNotContain("Rush_End", Track.Effects());
+            }
         }
 
         [Fact]
@@ -96,6 +112,23 @@ namespace Game.Tests
             Track.Pickup(PickupType.PICKUP_MAGNET, TrackLane.LANE_LEFT, Track.Z + 0.4f);
             game.Wait(0.5f);
             Assert.Single(Track.Effects(), e => e == "Bear_Magnet");
+        }
+
+        /// <summary>
+        /// A jar the magnet held at a death went back to the pool with its track, and the magnet
+        /// pulled it on the next run's track.
+        /// </summary>
+        [Fact]
+        public void AJarTheMagnetHeldAtADeathIsLetGoWithItsTrack()
+        {
+            StartRun();
+            Track.Pickup(PickupType.PICKUP_MAGNET, TrackLane.LANE_MIDDLE, 0.4f);
+            game.Execute("left");
+            Assert.True(WaitUntil(() => GameManager.userInterface.isInRevive, 5f));
+            Assert.Single(Magnet.instance.affectedCurrency);
+            GiveUpTheRevive();
+            Press("restart");
+            Assert.Empty(Magnet.instance.affectedCurrency);
         }
 
         [Fact]

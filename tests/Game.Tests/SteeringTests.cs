@@ -98,6 +98,30 @@ namespace Game.Tests
             Assert.True(camera.position.z > held.z);
         }
 
+        /// <summary>Two hits of one kind in a lane change each ranked before the other.</summary>
+        [Fact]
+        public void HitsOfOneKindInALaneChangeRankAlike()
+        {
+            StartRun();
+            Collider detector = Player.playerCharacter.forwardCollider.GetComponent<Collider>();
+            Collider pig = Track.Obstacle(ObstacleType.OBSTACLE_PIG_01, TrackLane.LANE_MIDDLE, 3f).collider;
+            Collider barrel = Track.Obstacle(ObstacleType.OBSTACLE_BARREL, TrackLane.LANE_MIDDLE, 5f).collider;
+            TrackLane side = FreeSide(2f, out string toward, out string back);
+            foreach (string swipe in new[] { toward, back })
+            {
+                game.Execute(swipe);
+                Assert.True(Is(PlayerStates.STEP_LEFT) || Is(PlayerStates.STEP_RIGHT));
+                foreach (Direction kind in new[] { swipe == "left" ? Direction.LEFT : Direction.RIGHT, Direction.BACKWARDS })
+                {
+                    CollisionInfo one = new CollisionInfo(detector, pig, kind), other = new CollisionInfo(detector, barrel, kind);
+                    Assert.Equal(0, Player.playerCharacter.Compare(one, one));
+                    Assert.Equal(0, Player.playerCharacter.Compare(one, other));
+                    Assert.Equal(0, Player.playerCharacter.Compare(other, one));
+                }
+                Assert.True(Stepped());
+            }
+        }
+
         [Fact]
         public void SwipesDuringAMoveWaitForItsEnd()
         {
