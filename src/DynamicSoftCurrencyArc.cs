@@ -211,7 +211,7 @@ public class DynamicSoftCurrencyArc : SoftCurrencyLine
 	/// </summary>
 	public void GetPositiveCircumference(float x, float y, float pointDensity)
 	{
-		float ellipsePerimeter = (x + y) * 1.0708f + (x + y);
+		float ellipsePerimeter = (x + y) * 0.5708f + (x + y);
 		float currentPoint = 0;
 		int totalPoints = (int)(ellipsePerimeter * pointDensity);
 

@@ -57,6 +57,11 @@ public class HRPool : MonoBehaviour
 		{
 			print("Survived");
 			DontDestroyOnLoad(this);
+			// Pooled objects lay at the scene's root, so the load destroyed them with it.
+			foreach(List<PoolableAdapter> pooled in poolablePrefabs.Values)
+				pooled.RemoveAll(pa => pa == null);
+			softCurrencyPool.RemoveAll(go => go == null);
+			hardCurrencyPool.RemoveAll(go => go == null);
 			//We want this to stick around
 		}
 		else

@@ -224,6 +224,7 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 			{
 				DestroyImmediate(selectedLane[segmentEntryPointIndex+i].gameObject);
 			}
+			selectedLane.RemoveRange(segmentEntryPointIndex + 1, indexDifference - 1);
 		}
 		else
 		{

@@ -129,8 +129,9 @@ public class MovableObstacle : TriggerableObstacle
                     break;
             }
 
-            // Squared distance; 0.001 is about 0.032 units of real distance.
-            if (distance < 0.001f)
+            // Squared distance; 0.001 is about 0.032 units of real distance. A faster step stops
+            // within half a step of the target, which it cannot pass by more.
+            if (distance < 0.001f || distance <= increment * increment * 0.25f)
             {
                 TriggeredExit();
             }

@@ -414,7 +414,7 @@ public abstract class RampLocator<T> : BaseRampLocator
         // locator.
         FlattenWaypoints();
 
-        if (hasLadder)
+        if (hasLadder && ladderLocator.spawnedObject != null)
         {
             ladderLocator.spawnedObject.RushThroughObject();
         }

@@ -41,10 +41,9 @@ public class TrackBuilder : MonoBehaviour {
             // set up difficulty groupings
             TrackSegment t = g.GetComponent<TrackSegment>();
 
-            // A prefab without a TrackSegment ends the loop, so every prefab after it in load
-            // order is neither pooled nor grouped.
+            // A prefab without a TrackSegment is pooled but left out of the groupings.
             if (t == null)
-                break;
+                continue;
             
             if (!zoneDictionary.ContainsKey(t.zone))
             {

@@ -285,11 +285,12 @@ public class TrackSegment : PoolableAdapter
 
     protected virtual void PositionMesh()
     {
-        // Tiles are two units long, so tile n is placed at z = 1 + 2n: 1, 3, 5 and so on.
+        // Tiles are two units long, so tile n is placed at z = 1 + 2n from the segment: 1, 3, 5
+        // and so on.
         Vector3 zoneMeshPosition = Vector3.forward;
         for (int l = 0; l < activeMeshList.Count; l++)
         {
-            activeMeshList[l].transform.position = zoneMeshPosition;
+            activeMeshList[l].transform.position = transform.position + zoneMeshPosition;
             zoneMeshPosition[2] = (zoneMeshPosition[2] + 2f);
         }
     }

@@ -60,8 +60,8 @@ public class TransitionTrackSegment : TrackSegment
     protected override void PositionMesh()
     {
         var pos = segmentMesh.transform.position;
-        // Index 2 is z, so the mesh is moved to world z 0 and keeps its x and y.
-        pos[2] = 0;
+        // Index 2 is z, so the mesh is moved to the segment's z and keeps its x and y.
+        pos[2] = transform.position[2];
         segmentMesh.transform.position = pos;
     }
 

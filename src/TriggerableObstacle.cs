@@ -48,7 +48,7 @@ public class TriggerableObstacle : ObstacleObject
             }
         }
 
-        if (animation == null)
+        if (animator == null)
         {
             animator = mesh.GetComponent<Animator>();
         }

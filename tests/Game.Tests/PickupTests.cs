@@ -174,7 +174,12 @@ namespace Game.Tests
             Assert.Equal(config.pigBounceHeight, Track.PeakOver(1.5f), 2);
 
             int honey = GameManager.gameStats.currentSoftCurrencyCount;
-            Track.Pickup(PickupType.PICKUP_SUPER_JUMP, TrackLane.LANE_MIDDLE, Track.Z + 0.5f);
+            JackInTheBox box = (JackInTheBox)Track.Pickup(PickupType.PICKUP_SUPER_JUMP, TrackLane.LANE_MIDDLE, Track.Z + 0.5f);
+            Assert.True(WaitUntil(() => box.currencyLine != null, 0.5f));
+            // Its jars follow half an ellipse, pi / 2 (a + b) long, at the arc's density.
+            DynamicSoftCurrencyArc arc = box.currencyLine;
+            int jars = (int)(Mathf.PI / 2f * (arc.totalLength / 2f + config.jackInTheBoxBounceHeight) * arc.currencyPerUnit) + 1;
+            Assert.InRange(arc.offsetPositions.Count, jars - 1, jars + 1);
             Assert.Equal(config.jackInTheBoxBounceHeight, Track.PeakOver(2f), 2);
             Assert.True(GameManager.gameStats.currentSoftCurrencyCount - honey >= 10);
         }
