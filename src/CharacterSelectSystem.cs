@@ -244,6 +244,10 @@ public class CharacterSelectSystem : GameView
 			if (phase == InputPhaseEnum.Start) {
 				startTimer = false;
 				counter = 0f;
+				// A snap still running stops, so it does not pull against the finger.
+				if (slideTween != null) {
+					slideTween.Destroy ();
+				}
 			}
 			// The direction comes from the actual input movement. Delta is multiplied by this
 			// sign.

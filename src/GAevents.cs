@@ -91,11 +91,10 @@ public class GAevents : GameView
 	public void RunsPerSession()
 	{
 		GameAnalytics.NewProgressionEvent (GA_Progression.GAProgressionStatus.GAProgressionStatusComplete, "RunsPerSession", runCounter);
-		runCounter = 0;
 		
 		Application.Quit ();
-		// The counter is already reset above, so this log always prints zero.
 		Debug.LogWarning ("Run per session lenght: " + runCounter);
+		runCounter = 0;
 	}
 
 	public void RunScore(int score)

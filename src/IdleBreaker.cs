@@ -28,9 +28,9 @@ public class IdleBreaker : MonoBehaviour
         {
             counter = 0f;
             NextInterval = Random.Range(intervalMin, intervalMax);
-            // The integer Range excludes its max, so this rolls 0 to 100. A chance of 50 plays 51
-            // times in 101, and 0 still plays 1 time in 101.
-            if (Random.Range(0, 101) <= ChanceToPlay)
+            // The integer Range excludes its max, so this rolls 0 to 99 and a chance of 50 plays
+            // 50 times in 100.
+            if (Random.Range(0, 100) < ChanceToPlay)
             {
                 AnimRef.SetTrigger("Action");
             }

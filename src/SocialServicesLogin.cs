@@ -46,12 +46,19 @@ public class SocialServicesLogin : GameView {
 		SetLoginBttns();
 	}
 
+	protected override void RemoveListeners ()
+	{
+		base.RemoveListeners ();
+		google.onAuthenticateEvent -= OnGPAuthenticate;
+	}
+
 	public void SetLoginBttns()
 	{
 
 		// GooglePlay
 		if (google.IsAuthenticated)
 		{
+			connectedToGP = true;
 			gpLoggedIn.SetActive(true);
 			gpLoggedOut.SetActive(false);
 		}
