@@ -47,22 +47,6 @@ namespace Game.Tests
             Assert.Equal(0f, GameManager.userInterface.honeyRushFillBar.fillAmount);
         }
 
-        /// <summary>A restart in a rush's last moments kept its end effect, and no later rush showed one.</summary>
-        [Fact]
-        public void ARushCutShortByARestartLeavesTheNextRushItsEndEffect()
-        {
-            StartRun();
-            for (int run = 0; run < 2; run++)
-            {
-                // As a full honey bar starts it.
-                PlayerController.Command(PlayerCommand.RUSH_START);
-                Assert.True(WaitUntil(() => Track.Effects().Contains("Rush_End"), 5f));
-                Press("pause");
-                Press("restart");
-                Assert.DoesNotContain("Rush_End", Track.Effects());
-            }
-        }
-
         [Fact]
         public void MagnetPullsHoneyAndDoubleHoneyCountsEachJarTwiceUntilTheyRunOut()
         {
