@@ -129,8 +129,9 @@ public class MovableObstacle : TriggerableObstacle
                     break;
             }
 
-            // Squared distance; 0.001 is about 0.032 units of real distance. A faster step stops
-            // within half a step of the target, which it cannot pass by more.
+            // Squared distance; 0.001 is about 0.032 units of real distance. A step longer than
+            // that window stops within half a step of the target instead, as one step always
+            // lands there.
             if (distance < 0.001f || distance <= increment * increment * 0.25f)
             {
                 TriggeredExit();
