@@ -361,7 +361,6 @@ public class PlayerCharacter : MonoBehaviour, ICollisionListener, IComparer<Coll
         GameManager.gameStats.AddHardCurrency(1);
 
 #region Managers
-		Magnet.instance.affectedCurrency.Remove(currency.transform);
 		HRPool.FreeCurrency(currency, CurrencyType.CURRENCY_HARD);
 		EffectManager.effectManager.NewEffect("HeartPickup", transform);
 

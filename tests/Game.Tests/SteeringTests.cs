@@ -106,7 +106,7 @@ namespace Game.Tests
             Collider detector = Player.playerCharacter.forwardCollider.GetComponent<Collider>();
             Collider pig = Track.Obstacle(ObstacleType.OBSTACLE_PIG_01, TrackLane.LANE_MIDDLE, 3f).collider;
             Collider barrel = Track.Obstacle(ObstacleType.OBSTACLE_BARREL, TrackLane.LANE_MIDDLE, 5f).collider;
-            TrackLane side = FreeSide(2f, out string toward, out string back);
+            FreeSide(2f, out string toward, out string back);
             foreach (string swipe in new[] { toward, back })
             {
                 game.Execute(swipe);
