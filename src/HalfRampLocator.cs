@@ -17,7 +17,7 @@ public class HalfRampLocator : RampLocator<ObstacleType> {
         for (int i = 0; i < rampTypes.Count; i++)
         {
 
-            GameObject pa = (GameObject.Instantiate(Resources.Load("Engine/RampObstacleSpawnLocator")) as GameObject);
+            GameObject pa = (GameObject.Instantiate(Resources.Load(RampObstacleSpawnLocator.rampObstacleSpawnLocatorPath)) as GameObject);
             pa.name = "RampLocator" + i;
             RampObstacleSpawnLocator locator = pa.GetComponent<RampObstacleSpawnLocator>();
             if (locator == null)

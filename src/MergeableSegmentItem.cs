@@ -100,13 +100,13 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 	#region Merge Logic
 	
 	/// <summary>
-	/// Depends on MergeGrids having already set moveConn[6] on the first item waypoint to the
+	/// Depends on MergeGrids having already set the BACKWARD link of the first item waypoint to the
 	/// lane's entry point.
 	/// </summary>
 	protected virtual void AddToSegmentGrid()
 	{
 	
-		WayPoint entryPointOnSegment = fullWaypointList[0].moveConn[6];
+		WayPoint entryPointOnSegment = fullWaypointList[0].moveConn[WPDirection.BACKWARD];
 		
 		
 		int index = 0;
@@ -208,11 +208,11 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 
 	
 
-		fullWaypointList[0].moveConn[6] = entryPointOnSegment;
-		entryPointOnSegment.moveConn[1] = fullWaypointList[0];
+		fullWaypointList[0].moveConn[WPDirection.BACKWARD] = entryPointOnSegment;
+		entryPointOnSegment.moveConn[WPDirection.FORWARD] = fullWaypointList[0];
 		
-		fullWaypointList[fullWaypointList.Count - 1].moveConn[1] = exitPointOnSegment;
-		exitPointOnSegment.moveConn[6] = fullWaypointList[fullWaypointList.Count-1];
+		fullWaypointList[fullWaypointList.Count - 1].moveConn[WPDirection.FORWARD] = exitPointOnSegment;
+		exitPointOnSegment.moveConn[WPDirection.BACKWARD] = fullWaypointList[fullWaypointList.Count-1];
 		
 		// Entry at index 2 and exit at index 6 give 4, so the points at indices 3, 4 and 5 are
 		// destroyed.
@@ -249,17 +249,17 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 				
 				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,selectedList);
 				
-				// Tries slot 4 first and falls back to slot 7 if that link is not in this lane.
-				currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[4]);
+				// Tries the RIGHT link first and falls back to BACKWARD_RIGHT if that link is not in this lane.
+				currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.RIGHT]);
 				if(currentLaneIndex == -1)
 				{
-					currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[7]);
+					currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_RIGHT]);
 				}
 				
-				otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[4]);
+				otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.RIGHT]);
 				if(otherCurrentIndex == -1)
 				{
-					otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[2]);
+					otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_RIGHT]);
 				}
 				
 				AddListToList(trackSegment.waypointGrid.middleLane,currentLaneIndex,otherCurrentIndex + 1,otherList);
@@ -272,16 +272,16 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 				
 				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,selectedList);
 				
-				currentLaneIndex = trackSegment.waypointGrid.rightLane.IndexOf(entryPointOnSegment.moveConn[4]);
+				currentLaneIndex = trackSegment.waypointGrid.rightLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.RIGHT]);
 				if(currentLaneIndex == -1)
 				{
-					currentLaneIndex = trackSegment.waypointGrid.rightLane.IndexOf(entryPointOnSegment.moveConn[7]);
+					currentLaneIndex = trackSegment.waypointGrid.rightLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_RIGHT]);
 				}
 				
-				otherCurrentIndex = trackSegment.waypointGrid.rightLane.IndexOf(exitPointOnSegment.moveConn[4]);
+				otherCurrentIndex = trackSegment.waypointGrid.rightLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.RIGHT]);
 				if(otherCurrentIndex == -1)
 				{
-					otherCurrentIndex = trackSegment.waypointGrid.rightLane.IndexOf(exitPointOnSegment.moveConn[2]);
+					otherCurrentIndex = trackSegment.waypointGrid.rightLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_RIGHT]);
 				}
 				
 				AddListToList(trackSegment.waypointGrid.rightLane,currentLaneIndex,otherCurrentIndex + 1,otherList);
@@ -296,15 +296,15 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 
 				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,otherList);
 				
-				currentLaneIndex = trackSegment.waypointGrid.leftLane.IndexOf(entryPointOnSegment.moveConn[3]);
+				currentLaneIndex = trackSegment.waypointGrid.leftLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.LEFT]);
 				if(currentLaneIndex == -1)
 				{
-					currentLaneIndex = trackSegment.waypointGrid.leftLane.IndexOf(entryPointOnSegment.moveConn[5]);
+					currentLaneIndex = trackSegment.waypointGrid.leftLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_LEFT]);
 				}
-				otherCurrentIndex = trackSegment.waypointGrid.leftLane.IndexOf(exitPointOnSegment.moveConn[3]);
+				otherCurrentIndex = trackSegment.waypointGrid.leftLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.LEFT]);
 				if(otherCurrentIndex == -1)
 				{
-					otherCurrentIndex = trackSegment.waypointGrid.leftLane.IndexOf(exitPointOnSegment.moveConn[0]);
+					otherCurrentIndex = trackSegment.waypointGrid.leftLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_LEFT]);
 				}
 				
 				AddListToList(trackSegment.waypointGrid.leftLane,currentLaneIndex,otherCurrentIndex + 1,selectedList);
@@ -317,15 +317,15 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 				
 				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,otherList);
 				
-				currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[3]);
+				currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.LEFT]);
 				if(currentLaneIndex == -1)
 				{
-					currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[5]);
+					currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_LEFT]);
 				}
-				otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[3]);
+				otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.LEFT]);
 				if(otherCurrentIndex == -1)
 				{
-					otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[0]);
+					otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_LEFT]);
 				}
 				
 				AddListToList(trackSegment.waypointGrid.middleLane,currentLaneIndex,otherCurrentIndex + 1,selectedList);
@@ -385,7 +385,7 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 				Debug.Log(k);
 				if (target[k].transform.position[2] < source[l].transform.position[2])
 				{
-					int orientation = isSourceLeft ? 7 : 5;
+					int orientation = isSourceLeft ? WPDirection.BACKWARD_RIGHT : WPDirection.BACKWARD_LEFT;
 					
 					WayPointGrid.ConnectWaypointPair(source[l],target[k],orientation);
 					break;
@@ -396,7 +396,7 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 			{
 				if (target[k].transform.position[2] > source[l].transform.position[2])
 				{
-					int orientation = isSourceLeft ? 2 : 0;
+					int orientation = isSourceLeft ? WPDirection.FORWARD_RIGHT : WPDirection.FORWARD_LEFT;
 					
 					WayPointGrid.ConnectWaypointPair(source[l],target[k],orientation);
 					break;

@@ -41,11 +41,11 @@ public class MovableObstacle : TriggerableObstacle
 
         if (stopAtPlayersLane)
         {
-            // Target x is 0.45 per lane index; a lane whose int value is 2 gives x = 0.9. Y and z
+            // Target x is the lane width per lane index, so LANE_RIGHT gives x = 0.45. Y and z
             // are kept from the current world position.
             targetLane = PlayerController.instance.currentLane;
             targetPosition = transform.position;
-            targetPosition.x = (0.45f)*(int)targetLane;
+            targetPosition.x = WayPointGrid.laneWidth*(int)targetLane;
         }
 
         // Speed is sampled once at trigger time, so later speed changes don't affect an obstacle

@@ -268,7 +268,7 @@ public class PlayerController : MonoBehaviour
         var segment       = GameManager.worldManager.activeTrackSegments[0];
         var middleLane    = segment.waypointGrid.middleLane;
         var firstWP       = middleLane[0];
-        var realFirstWP   = firstWP.moveConn[1];
+        var realFirstWP   = firstWP.moveConn[WPDirection.FORWARD];
 
         _instance.SetWayPoints(firstWP, realFirstWP);
         _instance.playerCharacter.transform.rotation = _instance.currentWP.transform.rotation;
@@ -464,7 +464,7 @@ public class PlayerController : MonoBehaviour
 
             if (shouldMoveTowards)
             {
-                SetWayPoints(targetWP, targetWP.moveConn[1]);
+                SetWayPoints(targetWP, targetWP.moveConn[WPDirection.FORWARD]);
             }
 
         }
@@ -514,7 +514,7 @@ public class PlayerController : MonoBehaviour
 
             if (skyLine == null)
             {
-                skyLine = HRPool.ObtainAdapter("Engine/SoftCurrencySkyLine") as SoftCurrencySkyLine;
+                skyLine = HRPool.ObtainAdapter(SoftCurrencySkyLine.ResourcePath) as SoftCurrencySkyLine;
             }
 
             skyLine.gameObject.SetActive(true);
@@ -915,22 +915,22 @@ public class PlayerController : MonoBehaviour
             
             if (direction > 0)
             {
-                // moveConn index 0 is the left neighbour, 1 forward and 2 right, as used here; a
+                // FORWARD_RIGHT is the next waypoint of the lane on the right; a
                 // missing side neighbour means the player is at the edge and bumps without a move
                 // interrupt.
-                if (currentWP.moveConn[2] != null)
+                if (currentWP.moveConn[WPDirection.FORWARD_RIGHT] != null)
                 {
                //Intentional intersection solving trick - if "right proximity" - then choose the actual target intersection that x2 WP's after
                //"right" to select proper type off intersection connection interpolation 
                    if (CheckTargetProximity())
                    {
-                       if (targetWP.moveConn[2] != null)
+                       if (targetWP.moveConn[WPDirection.FORWARD_RIGHT] != null)
                        {
-                            SetWayPoints(targetWP, targetWP.moveConn[2]); //Intersection #1-NONE- y2
+                            SetWayPoints(targetWP, targetWP.moveConn[WPDirection.FORWARD_RIGHT]); //Intersection #1-NONE- y2
                         }
                        else
                        {
-                            SetWayPoints(targetWP, targetWP.moveConn[1]); //game crash workaround
+                            SetWayPoints(targetWP, targetWP.moveConn[WPDirection.FORWARD]); //game crash workaround
                             Debug.LogError("NO TARGET [RIGHT] [FORWARD]");
                             StepExit();
                             return;
@@ -938,13 +938,13 @@ public class PlayerController : MonoBehaviour
                    }
                    else
                    {
-                       WayPoint newWP = currentWP.moveConn[2];
+                       WayPoint newWP = currentWP.moveConn[WPDirection.FORWARD_RIGHT];
                         // Walk forward along the neighbouring lane until a waypoint lies ahead of
                         // the player on Z, so the new target is never behind. This loops forever
                         // if the lane ends without one.
                         while (newWP.transform.position[2] <= transform.position[2])
                         {
-                                newWP = newWP.moveConn[1];
+                                newWP = newWP.moveConn[WPDirection.FORWARD];
                             }
                         SetWayPoints(currentWP, newWP);
                    }
@@ -966,17 +966,17 @@ public class PlayerController : MonoBehaviour
             //STEP LEFT
             if (direction < 0f)
             {
-                if (currentWP.moveConn[0] != null)
+                if (currentWP.moveConn[WPDirection.FORWARD_LEFT] != null)
                 {
                     if (CheckTargetProximity())
                     {
-                        if (targetWP.moveConn[0] != null)
+                        if (targetWP.moveConn[WPDirection.FORWARD_LEFT] != null)
                         {
-                            SetWayPoints(targetWP, targetWP.moveConn[0]); //Intersection #1-NONE-y2
+                            SetWayPoints(targetWP, targetWP.moveConn[WPDirection.FORWARD_LEFT]); //Intersection #1-NONE-y2
                         }
                         else
                         {
-                            SetWayPoints(targetWP, targetWP.moveConn[1]); //game crash workaround
+                            SetWayPoints(targetWP, targetWP.moveConn[WPDirection.FORWARD]); //game crash workaround
                             Debug.LogError("NO TARGET [LEFT] [FORWARD]");
                             StepExit();
                             return;
@@ -984,10 +984,10 @@ public class PlayerController : MonoBehaviour
                     }
                     else
                     {
-                        WayPoint newWP = currentWP.moveConn[0];
+                        WayPoint newWP = currentWP.moveConn[WPDirection.FORWARD_LEFT];
                         while (newWP.transform.position[2] <= transform.position[2])
                         {
-                            newWP = newWP.moveConn[1];
+                            newWP = newWP.moveConn[WPDirection.FORWARD];
                         }
 
                         SetWayPoints(currentWP, newWP);
@@ -1020,9 +1020,9 @@ public class PlayerController : MonoBehaviour
 
             var targetDirectionVector = currentWP.transform.position;
             targetDirectionVector[0] = transform.position[0];
-            // moveConn[6] of the target is used as its backward reference; the slide width is the
+            // The target's BACKWARD link is used as its backward reference; the slide width is the
             // distance from there to the current waypoint at the player's X.
-            slideWidth      = Vector3.Magnitude(targetWP.moveConn[6].transform.position - targetDirectionVector);
+            slideWidth      = Vector3.Magnitude(targetWP.moveConn[WPDirection.BACKWARD].transform.position - targetDirectionVector);
             // After this fraction of the slide width is covered, a step onto a lower lane begins
             // falling mid-slide.
             currentSlideDistance = slideWidth * GameManager.playerConfig.slideToFallDistance;
@@ -1111,11 +1111,11 @@ public class PlayerController : MonoBehaviour
             // rebuild the segment from the target's backward neighbour to the target.
             if (transform.position[2] >= targetWP.transform.position[2])
             {
-                SetWayPoints(targetWP, targetWP.moveConn[1]);
+                SetWayPoints(targetWP, targetWP.moveConn[WPDirection.FORWARD]);
             }
             else
             {
-             SetWayPoints(targetWP.moveConn[6], targetWP);
+             SetWayPoints(targetWP.moveConn[WPDirection.BACKWARD], targetWP);
             }
 
            
@@ -1834,7 +1834,7 @@ playerCharacter.transform);
     {
         if (moveInterrupt)
         {
-            _instance.SetWayPoints(_instance.currentWP, _instance.currentWP.moveConn[1]);
+            _instance.SetWayPoints(_instance.currentWP, _instance.currentWP.moveConn[WPDirection.FORWARD]);
         }
 
             if ((_instance._playerState & PlayerStates.FLY) != PlayerStates.FLY)

@@ -134,7 +134,7 @@ public abstract class RampLocator<T> : BaseRampLocator
             hasLadder = false;
         } else
         {
-            GameObject go = Instantiate(Resources.Load("Engine/RampObstacleSpawnLocator")) as GameObject;
+            GameObject go = Instantiate(Resources.Load(RampObstacleSpawnLocator.rampObstacleSpawnLocatorPath)) as GameObject;
             ladderLocator = go.GetComponent<RampObstacleSpawnLocator>();
             if (ladderLocator == null)
             {
@@ -208,7 +208,7 @@ public abstract class RampLocator<T> : BaseRampLocator
         for (int i = 0; i < rampTypes.Count; i++ )
         {
             rampTypeList = GetObstacleTypes(rampTypes[i]);
-            GameObject go = Instantiate(Resources.Load("Engine/RampObstacleSpawnLocator")) as GameObject;
+            GameObject go = Instantiate(Resources.Load(RampObstacleSpawnLocator.rampObstacleSpawnLocatorPath)) as GameObject;
             go.name = "RampLocator" + i;
             
             RampObstacleSpawnLocator rampLoc = go.GetComponent<RampObstacleSpawnLocator>();
@@ -261,7 +261,7 @@ public abstract class RampLocator<T> : BaseRampLocator
         {
             if (i < fullWaypointList.Count - 1)
             {
-                WayPointGrid.ConnectWaypointPair(fullWaypointList[i], fullWaypointList[i + 1], 1);
+                WayPointGrid.ConnectWaypointPair(fullWaypointList[i], fullWaypointList[i + 1], WPDirection.FORWARD);
             }
             // Without a ladder the first waypoint is an ordinary transition instead of a ramp one.
             if (!hasLadder && i == 0)

@@ -116,8 +116,8 @@ public class SoftCurrencyLine : CurrencySpawnLocator
 		
 		if(Application.isPlaying == true)
 		{
-			// At runtime the line is refilled only while bit 512 of the player state is clear.
-			if((PlayerController.state & 512) != 512)
+			// At runtime the line is refilled only while the player state does not carry FINISHED.
+			if((PlayerController.state & PlayerState.FINISHED) != PlayerState.FINISHED)
 				Initialize();
 		}else
 		{

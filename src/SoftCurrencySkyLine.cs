@@ -20,8 +20,8 @@ public class SoftCurrencySkyLine : SoftCurrencyLine
 	void Start()
 	{
 		// One modulus is the time to switch lanes, so consecutive points stay reachable.
-		modulusDuration = .45f / GameManager.playerConfig.laneSwitchSpeed;
-		// Point count covers the flight, e.g. duration 10 / 0.45 gives 22.
+		modulusDuration = WayPointGrid.laneWidth / GameManager.playerConfig.laneSwitchSpeed;
+		// Point count covers the flight, e.g. duration 10 at a lane switch speed of 1 gives 22.
 		increments = (int)(GameManager.gameConfig.levelConfig.flyPowerupDuration / modulusDuration);
 		takeOffTime = GameManager.playerConfig.flyHeight / GameManager.playerConfig.takeOffSpeed;
 	}
@@ -78,13 +78,13 @@ public class SoftCurrencySkyLine : SoftCurrencyLine
 		
 		for(int i=0; i < skyLanePoints.Count; i++)
 		{
-			// Lane index times 0.45 gives the x position, so 0.45 is also the lane width here.
-			float currentOffset = (int)skyLanePoints[i] * .45f;
+			// Lane index times the lane width gives the x position.
+			float currentOffset = (int)skyLanePoints[i] * WayPointGrid.laneWidth;
 			
 			// A lane change inserts a midpoint, so offsets may outnumber lane points.
 			if(i != 0 && skyLanePoints[i] != skyLanePoints[i-1])
 			{
-				float half = ((int)skyLanePoints[i] + (int)skyLanePoints[i-1]) * .5f * .45f;
+				float half = ((int)skyLanePoints[i] + (int)skyLanePoints[i-1]) * .5f * WayPointGrid.laneWidth;
 				offsets.Add(half);
 			}
 			offsets.Add(currentOffset);

@@ -466,9 +466,9 @@ public class TrackSegment : PoolableAdapter
         // Only the sign counts: positive mesh values are forest, zero or negative are village.
         if (zoneMesh > 0)
         {
-            return "ZONE_FOREST";
+            return WorldManager.forestZone;
         }
-        return "ZONE_VILLAGE";
+        return WorldManager.villageZone;
     }
 
     public void AddPoolableItem (PoolableSegmentItem item)
