@@ -185,7 +185,7 @@ public class DeathManager : GameView
             // The bar drains at 0.2 per real second, so a full bar lasts about 5 s even with time
             // stopped.
             GameManager.userInterface.FillReviveBar(Time.unscaledDeltaTime * -0.2f);
-            // The run ends only on an exact 0, which relies on FillReviveBar clamping at zero.
+            // The run ends only on an exact 0, which relies on Image.fillAmount clamping at zero.
             if (GameManager.userInterface.ReviveFillBarImage.fillAmount == 0f)
             {
                 GameManager.userInterface.revivebutton.interactable = false;

@@ -268,9 +268,9 @@ public class PlayerController : MonoBehaviour
         var segment       = GameManager.worldManager.activeTrackSegments[0];
         var middleLane    = segment.waypointGrid.middleLane;
         var firstWP       = middleLane[0];
-        var realFirstWP   = firstWP.moveConn[WPDirection.FORWARD];
+        var firstTargetWP   = firstWP.moveConn[WPDirection.FORWARD];
 
-        _instance.SetWayPoints(firstWP, realFirstWP);
+        _instance.SetWayPoints(firstWP, firstTargetWP);
         _instance.playerCharacter.transform.rotation = _instance.currentWP.transform.rotation;
         _instance.transform.position                 = _instance.currentWP.transform.position;
         _instance._playerState                       = _instance._playerState | PlayerStates.GROUND;
@@ -440,7 +440,7 @@ public class PlayerController : MonoBehaviour
 
         // Also treat the target as reached when already within Epsilon (squared distance below
         // 0.001, i.e. about 0.03 units).
-        var shouldMoveTowards       = proximityToTarget.sqrMagnitude < Epsilon;
+        var reachedTarget       = proximityToTarget.sqrMagnitude < Epsilon;
         var directionVector         = Vector3.zero;
         // Vertical motion only follows the lane on a true ramp segment; otherwise height is left
         // to jump/fall/grounding, and forward motion is always along +Z.
@@ -459,10 +459,10 @@ public class PlayerController : MonoBehaviour
             // before and 0.09 after; that also counts as reaching it.
             if (newTargetDirection.sqrMagnitude > proximityToTarget.sqrMagnitude)
             {
-                shouldMoveTowards = true;
+                reachedTarget = true;
             }
 
-            if (shouldMoveTowards)
+            if (reachedTarget)
             {
                 SetWayPoints(targetWP, targetWP.moveConn[WPDirection.FORWARD]);
             }
@@ -533,12 +533,12 @@ public class PlayerController : MonoBehaviour
                 // are left alone.
                 for (int k = 2; k < GameManager.worldManager.activeTrackSegments.Count; k++)
                 {
-                    foreach (var ts in GameManager.worldManager.activeTrackSegments[k].alwaysReset)
+                    foreach (var item in GameManager.worldManager.activeTrackSegments[k].alwaysReset)
                     {
-                        var dd = ts as CurrencySpawnLocator;
-                    if (dd != null)
+                        var currencyLocator = item as CurrencySpawnLocator;
+                    if (currencyLocator != null)
                     {
-                        ts.Deactivate();
+                        item.Deactivate();
                     }
                     }
                 }
@@ -662,8 +662,7 @@ public class PlayerController : MonoBehaviour
         {
             rushPowerupTimer -= Time.deltaTime;
 
-            // The timer keeps counting while paused, but the UI does not move. PlayerStateUpdate
-            // only calls this when not paused.
+            // PlayerStateUpdate only calls this when not paused.
             if (!GameManager.userInterface.isGamePased)
             {
                 // Fill drains by 1/duration per second: with a 10 s rush it loses 0.1 per second,
@@ -799,17 +798,17 @@ public class PlayerController : MonoBehaviour
             {
                 _playerState = _playerState + PlayerStates.RUN;
                 
-                var firstPosition =  GetPointProjectionOnLine(transform.position, currentWP.transform.position, targetWP.transform.position);
+                var lanePoint =  GetPointProjectionOnLine(transform.position, currentWP.transform.position, targetWP.transform.position);
                 
                 // The player is snapped up onto the lane only when the root is at or below the
                 // lane point and the character is below it too.
-                if (transform.position[1] - firstPosition[1] < Epsilon)
+                if (transform.position[1] - lanePoint[1] < Epsilon)
                 {
-                    if (playerCharacter.transform.position[1] < firstPosition[1])
+                    if (playerCharacter.transform.position[1] < lanePoint[1])
                     {
-                        var nextFirstPosition = transform.position;
-                        nextFirstPosition[1] = firstPosition[1];
-                        transform.position = nextFirstPosition;
+                        var snappedPosition = transform.position;
+                        snappedPosition[1] = lanePoint[1];
+                        transform.position = snappedPosition;
                     _playerState = _playerState | PlayerStates.GROUND;
                     }
                 }
@@ -888,10 +887,10 @@ public class PlayerController : MonoBehaviour
         {
              // A step already in progress does not start another; the newest direction replaces
              // any queued one and is replayed when the current step exits.
-             bool is2wayStep = (_playerState & PlayerStates.STEP_LEFT) == PlayerStates.STEP_LEFT
+             bool isStepping = (_playerState & PlayerStates.STEP_LEFT) == PlayerStates.STEP_LEFT
                        || PlayerStates.STEP_RIGHT == (_playerState & PlayerStates.STEP_RIGHT);
 
-            if (is2wayStep)
+            if (isStepping)
             {
                 queuedHorizontalCommands.Clear();
 
@@ -1018,11 +1017,11 @@ public class PlayerController : MonoBehaviour
             else
                 _instance._playerState = _instance._playerState | PlayerStates.STEP_RIGHT;
 
-            var targetDirectionVector = currentWP.transform.position;
-            targetDirectionVector[0] = transform.position[0];
+            var currentWPAtPlayerX = currentWP.transform.position;
+            currentWPAtPlayerX[0] = transform.position[0];
             // The target's BACKWARD link is used as its backward reference; the slide width is the
             // distance from there to the current waypoint at the player's X.
-            slideWidth      = Vector3.Magnitude(targetWP.moveConn[WPDirection.BACKWARD].transform.position - targetDirectionVector);
+            slideWidth      = Vector3.Magnitude(targetWP.moveConn[WPDirection.BACKWARD].transform.position - currentWPAtPlayerX);
             // After this fraction of the slide width is covered, a step onto a lower lane begins
             // falling mid-slide.
             currentSlideDistance = slideWidth * GameManager.playerConfig.slideToFallDistance;
@@ -1053,11 +1052,10 @@ public class PlayerController : MonoBehaviour
         {
             //Epsilon check
             
-            float xPos              = Mathf.Pow(targetWP.transform.position[0] - transform.position[0], 2);
+            float sqrDistanceX       = Mathf.Pow(targetWP.transform.position[0] - transform.position[0], 2);
             // Lane switching finishes when within about 0.03 on X (squared 0.001) or when this
             // frame's move overshoots the target.
-            var laneProgress  = (xPos < Epsilon);
-            var isLaneDone    = laneProgress;
+            var isLaneDone    = (sqrDistanceX < Epsilon);
             var playerPosition = transform.position;
 
             playerPosition[0] += GameManager.playerConfig.laneSwitchSpeed * Time.deltaTime * moveDirection;
@@ -1078,8 +1076,8 @@ public class PlayerController : MonoBehaviour
                 if (targetWP.transform.position.y < transform.position.y) FallEnter(GameManager.playerConfig.switchLaneToFallSpeed, GameManager.playerConfig.switchLaneToFallAcceleration);
             }
 
-            float xPosIfOverTarget = Mathf.Pow(targetWP.transform.position[0] - transform.position[0], 2f);
-            if (xPosIfOverTarget > xPos)
+            float sqrDistanceXAfterMove = Mathf.Pow(targetWP.transform.position[0] - transform.position[0], 2f);
+            if (sqrDistanceXAfterMove > sqrDistanceX)
             {
                 isLaneDone = true;
             }
@@ -1348,11 +1346,11 @@ public class PlayerController : MonoBehaviour
         // would set the flag.
         _playerState = _playerState ^ PlayerStates.JUMP;
 
-        var vector3 = transform.position;
+        var rootPosition = transform.position;
         // Jump height moves from the character's local offset into the root so the fall that
         // follows starts from the peak's real position.
-        vector3[1] = playerCharacter.transform.position[1];
-        transform.position = vector3;
+        rootPosition[1] = playerCharacter.transform.position[1];
+        transform.position = rootPosition;
         cameraTarget.SetParent(transform);
         cameraTarget.localPosition = Vector3.zero;
 
@@ -1638,7 +1636,6 @@ playerCharacter.transform);
     /// </summary>
     public string ForceDeathAnimation(DeathAnimationType deathType)
     {
-            string deathAnimationString = string.Empty;
             int deathInt = 0;
             //0 - HARD
             //1 - HEAD
@@ -1669,9 +1666,7 @@ playerCharacter.transform);
             }
 
             playerCharacter.playerAnimator.SetFloat("DeathIndex", deathInt);
-        deathAnimationString = "Death";
-
-        return deathAnimationString;
+        return "Death";
     }
     
         /// <summary>
@@ -1687,8 +1682,6 @@ playerCharacter.transform);
 
             if (lineVector[1] != 0)
             {
-                // Vector3.Project returns zero for a zero-length line, so coincident waypoints
-                // give linePoint2.
                 result = Vector3.Project(-aVector, lineVector) + linePoint2;
 
             }
@@ -2053,14 +2046,13 @@ playerCharacter.transform);
 
     private void GroundedState()
     {
-        Vector3 clipping        = GetPointProjectionOnLine(transform.position, currentWP.transform.position, targetWP.transform.position);
-        bool isRamp             = IsRamp();
+        Vector3 lanePoint       = GetPointProjectionOnLine(transform.position, currentWP.transform.position, targetWP.transform.position);
         // On a ramp, a grounded character at or below the lane is lifted onto it; the character
         // offset is cleared so a jump's leftover local Y does not remain.
-        if ((playerCharacter.transform.position[1] - clipping[1]) < Epsilon && IsRamp())
+        if ((playerCharacter.transform.position[1] - lanePoint[1]) < Epsilon && IsRamp())
         {
             var nextPosition = transform.position;
-            nextPosition[1] = clipping[1];
+            nextPosition[1] = lanePoint[1];
             transform.position      = nextPosition;
 
 
