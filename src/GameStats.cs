@@ -111,13 +111,10 @@ public class GameStats : GameView {
 
 	public void MovementScore(float deltaMovement)
 	{
-		float metered = 0f;
-		float fullMultiplier = 0f;
 		// The multiplier grows linearly with difficulty, e.g. 1 + 0.1 * 3 = 1.3 at level 3.
-		fullMultiplier = scoreMultiplier + (multiplierLevelIncrement * GameRuntimeData.instance.currentDifficultyLevel);
+		float fullMultiplier = scoreMultiplier + (multiplierLevelIncrement * GameRuntimeData.instance.currentDifficultyLevel);
 		// Converts world units to meters before scaling, e.g. 2 units * 3 * 1.3 = 7.8 points.
-		metered = deltaMovement * unitsToMetars * fullMultiplier;
-		AddScore(metered);
+		AddScore(deltaMovement * unitsToMetars * fullMultiplier);
 	}
 
 	public void AddScore(float scoreToAdd)

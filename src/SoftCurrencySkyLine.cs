@@ -152,6 +152,6 @@ public class SoftCurrencySkyLine : SoftCurrencyLine
 			}
 		}
 		
-		return (TrackLane)nextLanePoint;
+		return nextLanePoint;
 	}
 }

@@ -708,10 +708,7 @@ public class TrackSegment : PoolableAdapter
             i.Deactivate();
         }
 
-        GameObject x1 = copyInstance.gameObject;
-
-
-        return x1;
+        return copyInstance;
     }
 
     /// <summary>

@@ -180,9 +180,7 @@ public class UnlockCharacterManager : GameView
                 continue;
 
             var miapId = iapConfig.GetIAPId(miapConfigId);
-            var mPriceString = billingService.GetLocalizedPriceString(miapId);
-
-            curr.LocalizedPrice = mPriceString;
+            curr.LocalizedPrice = billingService.GetLocalizedPriceString(miapId);
         }
     }
 
