@@ -93,8 +93,8 @@ public class CharacterSelectSystem : GameView
 
 	public void SetCurrentCharacterSelected(int index){
 		charIndex = index;
-		string fx = UnlockCharacterManager.Core.ListOfCharacters[index].Name;
-		GameManager.gaevents.TimeSpentOnBear(fx, Time.time);
+		string bearName = UnlockCharacterManager.Core.ListOfCharacters[index].Name;
+		GameManager.gaevents.TimeSpentOnBear(bearName, Time.time);
 	}
 		
 	// Use this for initialization

@@ -205,34 +205,34 @@ public class DynamicSoftCurrencyArc : SoftCurrencyLine
 	}
 
 	/// <summary>
-	/// Ramanujan-style approximation: perimeter of the full ellipse is about pi(x+y), and half of
-	/// it is about (x+y) times 1.5708 as written. Example: x 0.8, y 0.4, density 10 gives 1.885
-	/// units and 18 points.
+	/// Rough approximation: perimeter of the full ellipse is about pi(x+y), and half of it is
+	/// about (x+y) times 1.5708 as written. Example: x 0.8, y 0.4, density 10 gives 1.885 units
+	/// and 18 steps, so 19 points with both ends.
 	/// </summary>
 	public void GetPositiveCircumference(float x, float y, float pointDensity)
 	{
-		float ellipsePerimeter = (x + y) * 0.5708f + (x + y);
-		float currentPoint = 0;
-		int totalPoints = (int)(ellipsePerimeter * pointDensity);
+		float halfPerimeter = (x + y) * 0.5708f + (x + y);
+		float currentAngle = 0;
+		int totalPoints = (int)(halfPerimeter * pointDensity);
 
 		// A density small enough to give zero points makes this division by zero, and the interval
 		// becomes infinite so only the first point is placed.
-		float intervals = (float)(Math.PI) / (totalPoints);
+		float angleStep = (float)(Math.PI) / (totalPoints);
 		offsetPositions.Clear();
 
 		// Approximately lets the final point at pi be kept despite float drift in the summed
 		// intervals.
-		while (currentPoint < (float)(Math.PI) || Mathf.Approximately(currentPoint, (float)Math.PI))
+		while (currentAngle < (float)(Math.PI) || Mathf.Approximately(currentAngle, (float)Math.PI))
 		{
 			// Angle 0 is the front end of the arc and pi the back end; y stays non-negative, so
 			// coins never go below the origin.
-			float z = (x * Mathf.Cos(currentPoint)) + originZOffset;
-			float yy = (y * Mathf.Sin(currentPoint));
+			float z = (x * Mathf.Cos(currentAngle)) + originZOffset;
+			float yy = (y * Mathf.Sin(currentAngle));
 			
 			Vector3 location = this.transform.position + new Vector3(0, yy, z);
 			offsetPositions.Add(location);
 			
-			currentPoint += intervals;
+			currentAngle += angleStep;
 		}
 	}
 

@@ -307,9 +307,9 @@ public class HRPool : MonoBehaviour
 			
 			if(currList.Count != 0)
 			{
-				int listLock = currList.Count - 1;
-				currObj = currList[listLock];
-				currList.RemoveAt(listLock);
+				int lastIndex = currList.Count - 1;
+				currObj = currList[lastIndex];
+				currList.RemoveAt(lastIndex);
 				currObj.gameObject.SetActive(true);
 				currObj.transform.localScale = Vector3.one;
 				

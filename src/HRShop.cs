@@ -71,19 +71,19 @@ public class HRShop : GameView
 		UnityEngine.Debug.LogWarning(finished);
 	}
 
-	public void OnPurchaseFailedEvent(InAppPurchasableItem itemID)   
+	public void OnPurchaseFailedEvent(InAppPurchasableItem item)   
 	{
 		if(purchaseFail != null)
 		{
-			purchaseFail.Invoke(itemID.id);
+			purchaseFail.Invoke(item.id);
 		}
 	}
 
-	public void OnPurchaseCancelledEvent(InAppPurchasableItem itemID)   
+	public void OnPurchaseCancelledEvent(InAppPurchasableItem item)   
 	{
 		if(purchaseCancel != null)
 		{
-			purchaseCancel.Invoke(itemID.id);
+			purchaseCancel.Invoke(item.id);
 		}
 	}
 
@@ -91,9 +91,9 @@ public class HRShop : GameView
 	/// Maps the store id to the IAP config, then to the item config. The item handler runs before
 	/// purchaseSuccess, so listeners see the grant already applied.
 	/// </summary>
-	public void OnPurchasedEvent(InAppPurchasableItem itemID)   
+	public void OnPurchasedEvent(InAppPurchasableItem item)   
 	{
-		IAPConfigData iap = iapConfigModel.GetIAPByInAppId(itemID.id);
+		IAPConfigData iap = iapConfigModel.GetIAPByInAppId(item.id);
 		ItemConfigData config = itemConfigModel.GetItemByIapConfigId(iap.id);
 		itemLookupTable[config.id](config.id);
 		if(purchaseSuccess != null)

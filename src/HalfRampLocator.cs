@@ -17,9 +17,9 @@ public class HalfRampLocator : RampLocator<ObstacleType> {
         for (int i = 0; i < rampTypes.Count; i++)
         {
 
-            GameObject pa = (GameObject.Instantiate(Resources.Load(RampObstacleSpawnLocator.rampObstacleSpawnLocatorPath)) as GameObject);
-            pa.name = "RampLocator" + i;
-            RampObstacleSpawnLocator locator = pa.GetComponent<RampObstacleSpawnLocator>();
+            GameObject go = (GameObject.Instantiate(Resources.Load(RampObstacleSpawnLocator.rampObstacleSpawnLocatorPath)) as GameObject);
+            go.name = "RampLocator" + i;
+            RampObstacleSpawnLocator locator = go.GetComponent<RampObstacleSpawnLocator>();
             if (locator == null)
             {
                 Debug.LogError("RampLocator FAILED to instantiate Locator! Check if prefab has a valid script component.");

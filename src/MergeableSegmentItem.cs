@@ -67,10 +67,10 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 		int totalPoints = GetTotalWaypointCount();
 		
 		// The prefab at Engine/WayPoint must have a WayPoint component, or po is null.
-		GameObject temp = Resources.Load<GameObject>("Engine/WayPoint");
+		GameObject waypointPrefab = Resources.Load<GameObject>("Engine/WayPoint");
 		for (int i = 0; i < totalPoints; i++)
 		{
-			GameObject point = Instantiate(temp) as GameObject;
+			GameObject point = Instantiate(waypointPrefab) as GameObject;
 			point.transform.position = transform.position;
 			point.transform.SetParent(grid.transform);
 			
@@ -233,104 +233,104 @@ public abstract class MergeableSegmentItem : PoolableSegmentItem
 
 		AddToSegmentGrid();
 		
-		List<WayPoint> selectedList= new List<WayPoint>();
-		List<WayPoint> otherList = new List<WayPoint>();
+		List<WayPoint> leftList= new List<WayPoint>();
+		List<WayPoint> rightList = new List<WayPoint>();
 		// Found again after AddToSegmentGrid, because the insert changed the lane. The range below
 		// covers the entry point plus every item point.
 		int lastLaneIndex = selectedLane.IndexOf(entryPointOnSegment);
-		int currentLaneIndex = -1;
-		int otherCurrentIndex = -1;
+		int neighbourStartIndex = -1;
+		int neighbourEndIndex = -1;
 
 		switch(this.lane)
 		{
 			case TrackLane.LANE_LEFT:
-				selectedList.Clear();
-				otherList.Clear();
+				leftList.Clear();
+				rightList.Clear();
 				
-				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,selectedList);
+				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,leftList);
 				
 				// Tries the RIGHT link first and falls back to BACKWARD_RIGHT if that link is not in this lane.
-				currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.RIGHT]);
-				if(currentLaneIndex == -1)
+				neighbourStartIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.RIGHT]);
+				if(neighbourStartIndex == -1)
 				{
-					currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_RIGHT]);
+					neighbourStartIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_RIGHT]);
 				}
 				
-				otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.RIGHT]);
-				if(otherCurrentIndex == -1)
+				neighbourEndIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.RIGHT]);
+				if(neighbourEndIndex == -1)
 				{
-					otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_RIGHT]);
+					neighbourEndIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_RIGHT]);
 				}
 				
-				AddListToList(trackSegment.waypointGrid.middleLane,currentLaneIndex,otherCurrentIndex + 1,otherList);
+				AddListToList(trackSegment.waypointGrid.middleLane,neighbourStartIndex,neighbourEndIndex + 1,rightList);
 
-				ConnectLanes(selectedList,otherList);
+				ConnectLanes(leftList,rightList);
 				break;
 			case TrackLane.LANE_MIDDLE:
-				selectedList.Clear();
-				otherList.Clear();
+				leftList.Clear();
+				rightList.Clear();
 				
-				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,selectedList);
+				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,leftList);
 				
-				currentLaneIndex = trackSegment.waypointGrid.rightLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.RIGHT]);
-				if(currentLaneIndex == -1)
+				neighbourStartIndex = trackSegment.waypointGrid.rightLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.RIGHT]);
+				if(neighbourStartIndex == -1)
 				{
-					currentLaneIndex = trackSegment.waypointGrid.rightLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_RIGHT]);
+					neighbourStartIndex = trackSegment.waypointGrid.rightLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_RIGHT]);
 				}
 				
-				otherCurrentIndex = trackSegment.waypointGrid.rightLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.RIGHT]);
-				if(otherCurrentIndex == -1)
+				neighbourEndIndex = trackSegment.waypointGrid.rightLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.RIGHT]);
+				if(neighbourEndIndex == -1)
 				{
-					otherCurrentIndex = trackSegment.waypointGrid.rightLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_RIGHT]);
+					neighbourEndIndex = trackSegment.waypointGrid.rightLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_RIGHT]);
 				}
 				
-				AddListToList(trackSegment.waypointGrid.rightLane,currentLaneIndex,otherCurrentIndex + 1,otherList);
+				AddListToList(trackSegment.waypointGrid.rightLane,neighbourStartIndex,neighbourEndIndex + 1,rightList);
 				
-				ConnectLanes(selectedList,otherList);
+				ConnectLanes(leftList,rightList);
 
-				selectedList.Clear();
-				otherList.Clear();
+				leftList.Clear();
+				rightList.Clear();
 				
-				currentLaneIndex = -1;
-				otherCurrentIndex = -1;
+				neighbourStartIndex = -1;
+				neighbourEndIndex = -1;
 
-				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,otherList);
+				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,rightList);
 				
-				currentLaneIndex = trackSegment.waypointGrid.leftLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.LEFT]);
-				if(currentLaneIndex == -1)
+				neighbourStartIndex = trackSegment.waypointGrid.leftLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.LEFT]);
+				if(neighbourStartIndex == -1)
 				{
-					currentLaneIndex = trackSegment.waypointGrid.leftLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_LEFT]);
+					neighbourStartIndex = trackSegment.waypointGrid.leftLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_LEFT]);
 				}
-				otherCurrentIndex = trackSegment.waypointGrid.leftLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.LEFT]);
-				if(otherCurrentIndex == -1)
+				neighbourEndIndex = trackSegment.waypointGrid.leftLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.LEFT]);
+				if(neighbourEndIndex == -1)
 				{
-					otherCurrentIndex = trackSegment.waypointGrid.leftLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_LEFT]);
+					neighbourEndIndex = trackSegment.waypointGrid.leftLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_LEFT]);
 				}
 				
-				AddListToList(trackSegment.waypointGrid.leftLane,currentLaneIndex,otherCurrentIndex + 1,selectedList);
+				AddListToList(trackSegment.waypointGrid.leftLane,neighbourStartIndex,neighbourEndIndex + 1,leftList);
 				
-				ConnectLanes(selectedList,otherList);
+				ConnectLanes(leftList,rightList);
 				break;
 			case TrackLane.LANE_RIGHT:
-				selectedList.Clear();
-				otherList.Clear();
+				leftList.Clear();
+				rightList.Clear();
 				
-				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,otherList);
+				AddListToList(selectedLane,lastLaneIndex,lastLaneIndex+fullWaypointList.Count + 1,rightList);
 				
-				currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.LEFT]);
-				if(currentLaneIndex == -1)
+				neighbourStartIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.LEFT]);
+				if(neighbourStartIndex == -1)
 				{
-					currentLaneIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_LEFT]);
+					neighbourStartIndex = trackSegment.waypointGrid.middleLane.IndexOf(entryPointOnSegment.moveConn[WPDirection.BACKWARD_LEFT]);
 				}
-				otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.LEFT]);
-				if(otherCurrentIndex == -1)
+				neighbourEndIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.LEFT]);
+				if(neighbourEndIndex == -1)
 				{
-					otherCurrentIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_LEFT]);
+					neighbourEndIndex = trackSegment.waypointGrid.middleLane.IndexOf(exitPointOnSegment.moveConn[WPDirection.FORWARD_LEFT]);
 				}
 				
-				AddListToList(trackSegment.waypointGrid.middleLane,currentLaneIndex,otherCurrentIndex + 1,selectedList);
+				AddListToList(trackSegment.waypointGrid.middleLane,neighbourStartIndex,neighbourEndIndex + 1,leftList);
 				
-				ConnectLanes(selectedList,otherList);
+				ConnectLanes(leftList,rightList);
 				break;
 			default:
 				break;

@@ -56,24 +56,24 @@ public class RandomObstacleSpawnLocator : SpawnLocator<ObstacleObject, ObstacleT
         }
 
         // Starts from the current angles so axes that are turned off keep their values.
-        var random = spawnedObject.mesh.transform.localEulerAngles;
+        var rotation = spawnedObject.mesh.transform.localEulerAngles;
 
         if (xRotate)
         {
-            random[0] = RandomAngle();
+            rotation[0] = RandomAngle();
         }
 
         if (yRotate)
         {
-            random[1] = RandomAngle();
+            rotation[1] = RandomAngle();
         }
 
         if (zRotate)
         {
-            random[2] = RandomAngle();
+            rotation[2] = RandomAngle();
         }
 
-        spawnedObject.mesh.transform.localEulerAngles = random;
+        spawnedObject.mesh.transform.localEulerAngles = rotation;
     }
 
     public override void Deactivate()
@@ -111,115 +111,115 @@ public class RandomObstacleSpawnLocator : SpawnLocator<ObstacleObject, ObstacleT
     /// </summary>
     public static string GetPath(ObstacleType obstacleType)
     {
-        var path = string.Empty;
+        var prefabName = string.Empty;
 
         switch (obstacleType)
         {
             case ObstacleType.OBSTACLE_EMPTY:
-                path = "Empty";
+                prefabName = "Empty";
                 break;
             case ObstacleType.OBSTACLE_CRATEBOX:
-                path = "Cratebox";
+                prefabName = "Cratebox";
                 break;
             case ObstacleType.OBSTACLE_BARREL:
-                path = "Barrel";
+                prefabName = "Barrel";
                 break;
             case ObstacleType.OBSTACLE_HURDLE:
-                path = "Hurdle";
+                prefabName = "Hurdle";
                 break;
             case ObstacleType.OBSTACLE_ROCK:
-                path = "Rock";
+                prefabName = "Rock";
                 break;
             case ObstacleType.OBSTACLE_ROCKS:
-                path = "Rocks";
+                prefabName = "Rocks";
                 break;
             case ObstacleType.OBSTACLE_WOODEN_BILLBOARD:
-                path = "WoodenBillboard";
+                prefabName = "WoodenBillboard";
                 break;
             case ObstacleType.OBSTACLE_PIG_01:
-                path = "Pig1";
+                prefabName = "Pig1";
                 break;
             case ObstacleType.OBSTACLE_PIG_02:
-                path = "Pig2";
+                prefabName = "Pig2";
                 break;
             case ObstacleType.OBSTACLE_PIG_03:
-                path = "Pig3";
+                prefabName = "Pig3";
                 break;
             case ObstacleType.OBSTACLE_MAYPOLE:
-                path = "Maypole";
+                prefabName = "Maypole";
                 break;
             case ObstacleType.OBSTACLE_MUSHROOM:
-                path = "BigMushroom";
+                prefabName = "BigMushroom";
                 break;
             case ObstacleType.OBSTACLE_STAND_BLUE:
-                path = "StandBlue";
+                prefabName = "StandBlue";
                 break;
             case ObstacleType.OBSTACLE_STAND_PINK:
-                path = "StandPink";
+                prefabName = "StandPink";
                 break;
             case ObstacleType.OBSTACLE_STAND_RED:
-                path = "StandRed";
+                prefabName = "StandRed";
                 break;
             case ObstacleType.OBSTACLE_LADDER:
-                path = "Ladder";
+                prefabName = "Ladder";
                 break;
             case ObstacleType.OBSTACLE_BULL:
-                path = "Bull";
+                prefabName = "Bull";
                 break;
             case ObstacleType.OBSTACLE_TRUNK:
-                path = "Trunk";
+                prefabName = "Trunk";
                 break;
             case ObstacleType.OBSTACLE_GOPHER:
-                path = "Gopher";
+                prefabName = "Gopher";
                 break;
             case ObstacleType.OBSTACLE_WOODEN_BILLBOARD_SOLID:
-                path = "WoodenBillboardSolid";
+                prefabName = "WoodenBillboardSolid";
                 break;
             case ObstacleType.OBSTACLE_WATERMILL:
-                path = "Watermill";
+                prefabName = "Watermill";
                 break;
             case ObstacleType.OBSTACLE_BEEHIVE:
-                path = "Beehive";
+                prefabName = "Beehive";
                 break;
             case ObstacleType.OBSTACLE_TREE_STUMP:
-                path = "TreeStump";
+                prefabName = "TreeStump";
                 break;
             case ObstacleType.OBSTACLE_GRANNY:
-                path = "Granny";
+                prefabName = "Granny";
                 break;
             case ObstacleType.OBSTACLE_LOG_RAMP_01:
-                path = "LogRamp1";
+                prefabName = "LogRamp1";
                 break;
             case ObstacleType.OBSTACLE_LOG_RAMP_02:
-                path = "LogRamp2";
+                prefabName = "LogRamp2";
                 break;
             case ObstacleType.OBSTACLE_LOG_RAMP_03:
-                path = "LogRamp3";
+                prefabName = "LogRamp3";
                 break;
             case ObstacleType.OBSTACLE_LOG_RAMP_04:
-                path = "LogRamp4";
+                prefabName = "LogRamp4";
                 break;
             case ObstacleType.OBSTACLE_OLD_VILLAGER:
-                path = "VillagerOld";
+                prefabName = "VillagerOld";
                 break;
             case ObstacleType.OBSTACLE_MUSHROOM_UNDERGROUND:
-                path = "BigMushroomUnderground";
+                prefabName = "BigMushroomUnderground";
                 break;
             case ObstacleType.OBSTACLE_FALING_TREE:
-                path = "TreeFall";
+                prefabName = "TreeFall";
                 break;
             case ObstacleType.OBSTACLE_BULL_02:
-                path = "Bull2";
+                prefabName = "Bull2";
                 break;
             case ObstacleType.OBSTACLE_EMPTY_TRIGGERABLE:
                 // This type loads a prefab whose name does not follow the type's name.
-                path = "BridgeWaterSoundEff";
+                prefabName = "BridgeWaterSoundEff";
                 break;
             case ObstacleType.OBSTACLE_TRUNK_ROLL:
-                path = "TrunkRoll";
+                prefabName = "TrunkRoll";
                 break;
             case ObstacleType.OBSTACLE_TRUNK_WIDE:
-                path = "TrunkWide";
+                prefabName = "TrunkWide";
                 break;
             default:
                 // Any type without a case throws, so each new ObstacleType needs a case here and a
@@ -227,6 +227,6 @@ public class RandomObstacleSpawnLocator : SpawnLocator<ObstacleObject, ObstacleT
                 throw new ArgumentOutOfRangeException();
         }
 
-        return RandomObstacleSpawnLocator.path + path;
+        return RandomObstacleSpawnLocator.path + prefabName;
     }
 }

@@ -81,135 +81,135 @@ public class RandomScenerySpawnLocator : SpawnLocator<PoolableAdapter, SceneryTy
 
     public static string GetPath(SceneryType sceneryType)
     {
-        var path = string.Empty;
+        var prefabName = string.Empty;
 
         switch (sceneryType)
         {
             case SceneryType.SCENERY_BARREL:
-                path = "Barrel";
+                prefabName = "Barrel";
                 break;
             case SceneryType.SCENERY_BIG_MUSHROOM:
-                path = "BigMushroom";
+                prefabName = "BigMushroom";
                 break;
             case SceneryType.SCENERY_CANDY_STAND:
-                path = "CandyStand";
+                prefabName = "CandyStand";
                 break;
             case SceneryType.SCENERY_CARRIGE:
-                path = "Carrige";
+                prefabName = "Carrige";
                 break;
             case SceneryType.SCENERY_CHURCH:
-                path = "Church";
+                prefabName = "Church";
                 break;
             case SceneryType.SCENERY_CRATEBOX:
-                path = "Cratebox";
+                prefabName = "Cratebox";
                 break;
             case SceneryType.SCENERY_FENCE:
-                path = "Fence";
+                prefabName = "Fence";
                 break;
             case SceneryType.SCENERY_HAY_PILE:
-                path = "HayPile";
+                prefabName = "HayPile";
                 break;
             case SceneryType.SCENERY_HILL:
-                path = "Hill";
+                prefabName = "Hill";
                 break;
             case SceneryType.SCENERY_HOUSE2:
-                path = "House2";
+                prefabName = "House2";
                 break;
             case SceneryType.SCENERY_HOUSE3:
-                path = "House3";
+                prefabName = "House3";
                 break;
             case SceneryType.SCENERY_LADDER:
-                path = "Ladder";
+                prefabName = "Ladder";
                 break;
             case SceneryType.SCENERY_LANTERN:
-                path = "Lantern";
+                prefabName = "Lantern";
                 break;
             case SceneryType.SCENERY_MUD_3_PIGS:
-                path = "Mud3Pigs";
+                prefabName = "Mud3Pigs";
                 break;
             case SceneryType.SCENERY_ROCK:
-                path = "Rock";
+                prefabName = "Rock";
                 break;
             case SceneryType.SCENERY_ROCKS:
-                path = "Rocks";
+                prefabName = "Rocks";
                 break;
             case SceneryType.SCENERY_STAND_BEE:
-                path = "StandBee";
+                prefabName = "StandBee";
                 break;
             case SceneryType.SCENERY_STAND_BLUE:
-                path = "StandBlue";
+                prefabName = "StandBlue";
                 break;
             case SceneryType.SCENERY_STAND_PINK:
-                path = "StandPink";
+                prefabName = "StandPink";
                 break;
             case SceneryType.SCENERY_STAND_RAGS:
-                path = "StandRags";
+                prefabName = "StandRags";
                 break;
             case SceneryType.SCENERY_STAND_RED:
-                path = "StandRed";
+                prefabName = "StandRed";
                 break;
             case SceneryType.SCENERY_TENT:
-                path = "Tent";
+                prefabName = "Tent";
                 break;
             case SceneryType.SCENERY_TOY_CANDY_CANE:
-                path = "ToyCandyCane";
+                prefabName = "ToyCandyCane";
                 break;
             case SceneryType.SCENERY_TOY_DICE:
-                path = "ToyDice";
+                prefabName = "ToyDice";
                 break;
             case SceneryType.SCENERY_TOY_HORSE1:
-                path = "ToyHorse1";
+                prefabName = "ToyHorse1";
                 break;
             case SceneryType.SCENERY_TOY_HORSE2:
-                path = "ToyHorse2";
+                prefabName = "ToyHorse2";
                 break;
             case SceneryType.SCENERY_TREE1:
-                path = "Tree1";
+                prefabName = "Tree1";
                 break;
             case SceneryType.SCENERY_TREE2:
-                path = "Tree2";
+                prefabName = "Tree2";
                 break;
             case SceneryType.SCENERY_TRUNK:
-                path = "Trunk";
+                prefabName = "Trunk";
                 break;
             // These two enum names are spelled SCENARY, so they must be written that way to match.
             case SceneryType.SCENARY_MUD_1_PIG:
-                path = "Mud1Pig";
+                prefabName = "Mud1Pig";
                 break;
             case SceneryType.SCENARY_MUD_2_PIGS:
-                path = "Mud2Pigs";
+                prefabName = "Mud2Pigs";
                 break;
             case SceneryType.SCENERY_TREE_STUMP:
-                path = "TreeStump";
+                prefabName = "TreeStump";
                 break;
             case SceneryType.SCENERY_BUSH:
-                path = "Bush";
+                prefabName = "Bush";
                 break;
             case SceneryType.SCENERY_BIG_BUSH:
-                path = "BigBush";
+                prefabName = "BigBush";
                 break;
             case SceneryType.SCENERY_FLOWER_1:
-                path = "Flower1";
+                prefabName = "Flower1";
                 break;
             case SceneryType.SCENERY_FLOWER_2:
-                path = "Flower2";
+                prefabName = "Flower2";
                 break;
             case SceneryType.SCENERY_FLOWER_3:
-                path = "Flower3";
+                prefabName = "Flower3";
                 break;
             case SceneryType.SCENERY_GRASS:
-                path = "Grass";
+                prefabName = "Grass";
                 break;
             case SceneryType.SCENERY_TREE3:
-                path = "Tree3";
+                prefabName = "Tree3";
                 break;
             // Unknown types fall back to a barrel instead of throwing, unlike the obstacle
             // mapping.
             default:
-                path = "Barrel";
+                prefabName = "Barrel";
                 break;
         }
 
-        return RandomScenerySpawnLocator.path + path;
+        return RandomScenerySpawnLocator.path + prefabName;
     }
 }

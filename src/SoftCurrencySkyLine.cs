@@ -117,14 +117,14 @@ public class SoftCurrencySkyLine : SoftCurrencyLine
 	public TrackLane GetRandomLanePoint(int index)
 	{
 		// Needs index of at least 2; Initialize only calls this past the initial line length.
-		TrackLane lastOffset = skyLanePoints[index - 2];
-		TrackLane currentOffset = skyLanePoints[index - 1];
+		TrackLane previousLane = skyLanePoints[index - 2];
+		TrackLane currentLane = skyLanePoints[index - 1];
 
 		TrackLane nextLanePoint = TrackLane.LANE_MIDDLE;
 		// Right after a lane change the trail holds its lane one more step before turning again.
-		if (lastOffset != currentOffset)	
+		if (previousLane != currentLane)	
 		{
-			nextLanePoint = currentOffset;
+			nextLanePoint = currentLane;
 		}
 		else
 		{
@@ -132,10 +132,10 @@ public class SoftCurrencySkyLine : SoftCurrencyLine
 			
 			if(percent <= GameManager.gameConfig.levelConfig.flyPowerupSameLaneChance)
 			{
-				nextLanePoint = currentOffset;
+				nextLanePoint = currentLane;
 			}else
 			{
-				switch(currentOffset)
+				switch(currentLane)
 				{
 				case TrackLane.LANE_LEFT:
 					// Int Range excludes the top, so from one side the next lane is that side or

@@ -34,19 +34,19 @@ public abstract class SpawnLocator <T, TType> : PoolableSegmentItem where T : Po
 		{
 			for (int i = transform.childCount-1; i >= 0; i--)
 			{
-				Transform childAdapter = transform.GetChild(i);
+				Transform child = transform.GetChild(i);
 				
 				// Children are first returned to the pool; any still parented afterwards are
 				// destroyed.
-				HRPool.Free(childAdapter.gameObject);
+				HRPool.Free(child.gameObject);
 			}
 		}
 		if(transform.childCount > 0)
 		{
 			for (int i = transform.childCount-1; i >= 0; i--)
 			{
-				Transform childAdapter = transform.GetChild(i);
-				Destroy(childAdapter.gameObject);
+				Transform child = transform.GetChild(i);
+				Destroy(child.gameObject);
 			}
 		}
 	}

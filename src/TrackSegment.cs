@@ -263,15 +263,15 @@ public class TrackSegment : PoolableAdapter
             }
             else
             {
-                int z = 0;
+                int meshValue = 0;
 
                 // zoneMesh setting is a range
                 if ((int)tileMeshes[m] > 0)
-                    z = UnityEngine.Random.Range(1, (int)tileMeshes[m]);  // zero is excluded to begin.
+                    meshValue = UnityEngine.Random.Range(1, (int)tileMeshes[m]);  // zero is excluded to begin.
                 else
-                    z = UnityEngine.Random.Range((int)tileMeshes[m], -1) + 1;
+                    meshValue = UnityEngine.Random.Range((int)tileMeshes[m], -1) + 1;
 
-                prefabName = GetPrefabName((TrackSegmentMesh)z);
+                prefabName = GetPrefabName((TrackSegmentMesh)meshValue);
             }
 
             GameObject newMesh = Instantiate(Resources.Load<GameObject>(prefabName)) as GameObject;
@@ -639,7 +639,7 @@ public class TrackSegment : PoolableAdapter
             // adapter is stripped and the object kept.
             if (x == null || (!x.xRotate && !x.yRotate && !x.zRotate && x.randomObjectTypes.Count <= 1))
             {
-                // if just one rotated, or none, dump the locator and move the child to scenery
+                // if just one rotated, or none, dump the locator and move the child to the root
                 Transform child = x.transform.GetChild(0);
                 if (child != null)
                 {

@@ -97,12 +97,12 @@ public class TriggerableObstacle : ObstacleObject
     {
         float dist = 0;
 
-        float playerSpeed = GameRuntimeData.GetFinalCurrentSpeed(true) * interpolationDuration;
+        float interpolationDistance = GameRuntimeData.GetFinalCurrentSpeed(true) * interpolationDuration;
 
-        if (playerSpeed != 0)
+        if (interpolationDistance != 0)
         {
             float d = PlayerController.instance.transform.position.z - transform.position.z;
-            dist = Mathf.Abs(d)/playerSpeed;
+            dist = Mathf.Abs(d)/interpolationDistance;
         }
         
         return dist;

@@ -217,14 +217,13 @@ public class UnlockCharacterManager : GameView
         allScores += (int)GameManager.gameStats.currentScore;
         allSoftCurrencies += GameManager.gameStats.currentSoftCurrencyCount;
 
-        // Despite the names, "soft" holds score unlocks and "hard" holds soft-currency unlocks.
-        List<UnlockCharacterData> ucd_list_soft = (from r in ListOfCharacters where r.UnlockType == EUnlockType.WithScore && r.CharacterType == ECharacterType.Normal select r).ToList<UnlockCharacterData>();
-        List<UnlockCharacterData> ucd_list_hard = (from r in ListOfCharacters where r.UnlockType == EUnlockType.WithHoney && r.CharacterType == ECharacterType.Normal select r).ToList<UnlockCharacterData>();
+        List<UnlockCharacterData> scoreUnlockList = (from r in ListOfCharacters where r.UnlockType == EUnlockType.WithScore && r.CharacterType == ECharacterType.Normal select r).ToList<UnlockCharacterData>();
+        List<UnlockCharacterData> honeyUnlockList = (from r in ListOfCharacters where r.UnlockType == EUnlockType.WithHoney && r.CharacterType == ECharacterType.Normal select r).ToList<UnlockCharacterData>();
 
-        ucd_list_soft.Sort(delegate (UnlockCharacterData r, UnlockCharacterData q) { return r.Price.CompareTo(q.Price); });
-        ucd_list_hard.Sort(delegate (UnlockCharacterData r, UnlockCharacterData q) { return r.Price.CompareTo(q.Price); });
+        scoreUnlockList.Sort(delegate (UnlockCharacterData r, UnlockCharacterData q) { return r.Price.CompareTo(q.Price); });
+        honeyUnlockList.Sort(delegate (UnlockCharacterData r, UnlockCharacterData q) { return r.Price.CompareTo(q.Price); });
 
-        foreach (UnlockCharacterData ucd in ucd_list_soft)
+        foreach (UnlockCharacterData ucd in scoreUnlockList)
         {
             if (ucd.owned)
                 continue;
@@ -242,7 +241,7 @@ public class UnlockCharacterManager : GameView
             }
         }
 
-        foreach (UnlockCharacterData ucd in ucd_list_hard)
+        foreach (UnlockCharacterData ucd in honeyUnlockList)
         {
             if (ucd.owned)
                 continue;
@@ -285,12 +284,10 @@ public class UnlockCharacterManager : GameView
 
         int neededPointsScore = 0, neededPointsHoney = 0;
 
-        // Despite the names, scoreChar is the nearest soft-currency unlock and honeyChar the
-        // nearest score unlock.
-        UnlockCharacterData scoreChar = GetNearestCharToUnlock(allSoftCurrencies, EUnlockType.WithHoney, out neededPointsHoney);
-        UnlockCharacterData honeyChar = GetNearestCharToUnlock(allScores, EUnlockType.WithScore, out neededPointsScore);
+        UnlockCharacterData nearestHoneyChar = GetNearestCharToUnlock(allSoftCurrencies, EUnlockType.WithHoney, out neededPointsHoney);
+        UnlockCharacterData nearestScoreChar = GetNearestCharToUnlock(allScores, EUnlockType.WithScore, out neededPointsScore);
 
-        if (scoreChar != null && honeyChar != null)
+        if (nearestHoneyChar != null && nearestScoreChar != null)
         {
             if (neededPointsScore == neededPointsHoney)
             {
@@ -303,37 +300,37 @@ public class UnlockCharacterManager : GameView
                 else
                     resourceNeeded = neededPointsScore;
 
-                return (random <= 50) ? scoreChar : honeyChar;
+                return (random <= 50) ? nearestHoneyChar : nearestScoreChar;
             }
             else if (neededPointsScore < neededPointsHoney)
             {
                 resourceNeeded = neededPointsScore;
 
-                return honeyChar;
+                return nearestScoreChar;
             }
             else
             {
                 resourceNeeded = neededPointsHoney;
                 
-                return scoreChar;
+                return nearestHoneyChar;
             }
         }
-        else if (scoreChar == null && honeyChar == null)
+        else if (nearestHoneyChar == null && nearestScoreChar == null)
         {
             resourceNeeded = 0;
             return null;
         }
-        else if (scoreChar == null && honeyChar != null)
+        else if (nearestHoneyChar == null && nearestScoreChar != null)
         {
             resourceNeeded = neededPointsScore;
 
-            return honeyChar;
+            return nearestScoreChar;
         }
         else
         {
             resourceNeeded = neededPointsHoney;
            
-            return scoreChar;
+            return nearestHoneyChar;
         }        
     }
 
