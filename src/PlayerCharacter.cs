@@ -346,9 +346,6 @@ public class PlayerCharacter : MonoBehaviour, ICollisionListener, IComparer<Coll
 
 #region Managers
 		EffectManager.effectManager.NewEffect("HoneyPick", transform);
-		// The coin is removed from the magnet's list before it goes back to the pool, so the
-		// magnet does not keep pulling a recycled object.
-		Magnet.instance.affectedCurrency.Remove(currency.transform);
 		HRPool.FreeCurrency(currency, CurrencyType.CURRENCY_SOFT);
 #endregion
 

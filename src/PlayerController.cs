@@ -684,13 +684,6 @@ public class PlayerController : MonoBehaviour
 
             if (rushPowerupTimer <= 0)
             {
-                if (exitRushEffect != null)
-                {
-                    HRPool.Free(exitRushEffect);
-                    exitRushEffect = null;
-                    rushEndEffectTrue = false;
-                }
-
                 RushExit();
             }
         }
